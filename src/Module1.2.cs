@@ -95,7 +95,7 @@ internal partial class Module1
         }
         else
         {
-            result = byi(size);
+            result = AllocateAligned(size);
         }
 
         return (std.iv*)result;
@@ -525,10 +525,10 @@ internal partial class Module1
 
     internal static unsafe void DestroyAppLists(CKernelForPstPasswordApp* p)
     {
-        cdq((x*)((nint)p + 1040));
-        cdp((y*)((nint)p + 1068));
-        cdq((x*)((nint)p + 1096));
-        cdp((y*)((nint)p + 1124));
+        StringMapRemoveAll((x*)((nint)p + 1040));
+        IntStringMapRemoveAll((y*)((nint)p + 1068));
+        StringMapRemoveAll((x*)((nint)p + 1096));
+        IntStringMapRemoveAll((y*)((nint)p + 1124));
     }
 
     internal static unsafe void AdjustReportCtrlRowHeight(CBCGPReportCtrlEX1* p)
@@ -652,7 +652,7 @@ internal partial class Module1
         }
         else
         {
-            result = byi(size);
+            result = AllocateAligned(size);
         }
 
         return (std.kr*)result;
@@ -835,7 +835,7 @@ internal partial class Module1
             hresult = (lastError & 0xFFFF) | 0x80070000u;
         }
 
-        cdr((int)hresult);
+        ThrowOleErrorFromResult((int)hresult);
     }
 
     internal static unsafe void RegisterStaticCleanup1()
@@ -983,14 +983,14 @@ internal partial class Module1
         if (strListMessagesRead.Count > 20)
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesRead, bRead: true, strListMessagesReadEWS, strListMessagesUnreadEWS);
-            cdq(strListProcessed);
+            StringMapRemoveAll(strListProcessed);
             *(long*)ullTotalSize_strListMessagesRead = 0L;
         }
 
         if (strListMessagesUnread.Count > 20)
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesUnread, bRead: false, strListMessagesReadEWS, strListMessagesUnreadEWS);
-            cdq(strListProcessed);
+            StringMapRemoveAll(strListProcessed);
             *(long*)ullTotalSize_strListMessagesUnread = 0L;
         }
     }

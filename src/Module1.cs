@@ -389,7 +389,7 @@ internal partial class Module1
 		uint buffer = (uint)(*(int*)((nint)p + 4));
 		if (buffer != 0u)
 		{
-			delete(buffer, 24u);
+			delete((void*)buffer, 24u);
 		}
 	}
 
@@ -1061,6 +1061,6 @@ internal partial class Module1
 
 	internal static unsafe void PointerAllocatorInitMaxSize(std.iq* p)
 	{
-		*(int*)p = cjx((std.iy*)p);
+		*(int*)p = (int)BuyFirstTreeHeadNode((std.iy*)p);
 	}
 }
