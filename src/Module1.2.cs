@@ -27,7 +27,7 @@ internal partial class Module1
                     break;
                 }
 
-                if (*data == searchValue)
+                if (*(int*)data == (int)searchValue)
                 {
                     return (__POSITION*)node;
                 }
