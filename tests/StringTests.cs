@@ -123,36 +123,25 @@ public unsafe class StringTests
     [Fact]
     public void VariantsHoldAndFreeTheirBstr()
     {
-        COleVariant* variant = Native.New<COleVariant>();
-        fixed (char* text = Long(1001))
+        var clears = new (int chars, Action<IntPtr> clear)[]
         {
-            Module1.CreateOleVariantFromString(variant, text);
-        }
-        int bstr = *(int*)((nint)variant + 8);
-        Assert.Equal(8, *(short*)variant);
-        Assert.Equal(Long(1001), new string((char*)bstr));
-        Assert.Equal(2002, *(int*)(bstr - 4));
-        Module1.ClearOleVariant(variant);
-        Assert.Equal(0, *(short*)variant);
-        AssertFreed(bstr - 4, 1002);
-        foreach (int chars in new[] { 1011, 1021 })
+            (1001, v => Module1.ClearOleVariant((COleVariant*)v)),
+            (1011, v => Module1.ClearVariant((_variant_t*)v)),
+            (1021, v => Module1.FreeBstr((ATL.CComBSTR*)(v + 8))),
+        };
+        foreach (var (chars, clear) in clears)
         {
+            COleVariant* variant = Native.New<COleVariant>();
             fixed (char* text = Long(chars))
             {
-                bstr = Module1.SysAllocString(text);
+                Module1.CreateOleVariantFromString(variant, text);
             }
-            if (chars == 1011)
-            {
-                *(short*)variant = 8;
-                *(int*)((nint)variant + 8) = bstr;
-                Module1.ClearVariant((_variant_t*)variant);
-                Assert.Equal(0, *(short*)variant);
-            }
-            else
-            {
-                Module1.FreeBstr((ATL.CComBSTR*)&bstr);
-            }
-            AssertFreed(bstr - 4, chars + 1);
+            int bstr = *(int*)((nint)variant + 8);
+            Assert.Equal(new[] { 8, 2 * chars }, new[] { (int)*(short*)variant, *(int*)(bstr - 4) });
+            Assert.Equal(Long(chars), new string((char*)bstr));
+            clear((IntPtr)variant);
+            Assert.Equal(chars == 1021 ? 8 : 0, *(short*)variant);
+            AssertFreed(bstr - 4, chars + 2);
         }
     }
 
