@@ -143,6 +143,7 @@ internal partial class Module1
         EndDialog(*(int*)((nint)p + 32), 1);
     }
 
+    // CBCGPDialog::OnOK, as SaveAs reaches it
     internal static unsafe void cyh(CBCGPDialog* p)
     {
         EndDialog(*(int*)((nint)p + 32), 1);
@@ -200,7 +201,7 @@ internal partial class Module1
     {
     }
 
-    // CWnd::OnTimer and CWnd::OnDestroy
+    // The base handler that OnTimer and OnDestroy end with.
     internal static unsafe void dfv(CWnd* p)
     {
     }
@@ -220,7 +221,7 @@ internal partial class Module1
     {
     }
 
-    // CBCGPGridCtrl::SetRowHeight (grid metrics)
+    // The base grid control's metrics.
     internal static unsafe void deu(CBCGPGridCtrl* p)
     {
     }

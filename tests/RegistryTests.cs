@@ -5,40 +5,40 @@ using Xunit;
 
 public unsafe class RegistryTests
 {
-    [Fact]
-    public void WriteRegistryStringCreatesTheKeyAndValue()
-    {
-        string root = @"Software\ProgramTests\" + Guid.NewGuid().ToString("N");
-        try
-        {
-            fixed (char* key = root + @"\Mail\Settings", name = "Folder", data = "Inbox/2026")
-            {
-                Assert.Equal(1, Module1.WriteRegistryString(Native.New<CRegistry>(), (HKEY__*)0x80000001u, key, name, data));
-            }
-            using (RegistryKey written = Registry.CurrentUser.OpenSubKey(root + @"\Mail\Settings"))
-            {
-                Assert.Equal("Inbox/2026", written.GetValue("Folder"));
-            }
-        }
-        finally
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(root, false);
-        }
-    }
+	[Fact]
+	public void WriteRegistryStringCreatesTheKeyAndValue()
+	{
+		string root = @"Software\ProgramTests\" + Guid.NewGuid().ToString("N");
+		try
+		{
+			fixed (char* key = root + @"\Mail\Settings", name = "Folder", data = "Inbox/2026")
+			{
+				Assert.Equal(1, Module1.WriteRegistryString(Native.New<CRegistry>(), (HKEY__*)0x80000001u, key, name, data));
+			}
+			using (RegistryKey written = Registry.CurrentUser.OpenSubKey(root + @"\Mail\Settings"))
+			{
+				Assert.Equal("Inbox/2026", written.GetValue("Folder"));
+			}
+		}
+		finally
+		{
+			Registry.CurrentUser.DeleteSubKeyTree(root, false);
+		}
+	}
 
-    [Fact]
-    public void CreateDirectoryReportsExistingAndMissingParents()
-    {
-        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        fixed (char* folder = path, orphan = Path.Combine(path + "-missing", "child"))
-        {
-            Assert.NotEqual(0, Module1.CreateDirectory(folder, null));
-            Assert.True(Directory.Exists(path));
-            Assert.Equal(0, Module1.CreateDirectory(folder, null));
-            Assert.Equal(183u, Module1.GetLastError());
-            Assert.Equal(0, Module1.CreateDirectory(orphan, null));
-            Assert.Equal(3u, Module1.GetLastError());
-        }
-        Directory.Delete(path);
-    }
+	[Fact]
+	public void CreateDirectoryReportsExistingAndMissingParents()
+	{
+		string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+		fixed (char* folder = path, orphan = Path.Combine(path + "-missing", "child"))
+		{
+			Assert.NotEqual(0, Module1.CreateDirectory(folder, null));
+			Assert.True(Directory.Exists(path));
+			Assert.Equal(0, Module1.CreateDirectory(folder, null));
+			Assert.Equal(183u, Module1.GetLastError());
+			Assert.Equal(0, Module1.CreateDirectory(orphan, null));
+			Assert.Equal(3u, Module1.GetLastError());
+		}
+		Directory.Delete(path);
+	}
 }
