@@ -221,14 +221,10 @@ internal partial class Module1
     // SysAllocString: a 4-byte length, then the characters; the BSTR points at the characters.
     internal static unsafe int SysAllocString(char* psz)
     {
-        string s = new string(psz);
-        int block = (int)@new((uint)(4 + 2 * (s.Length + 1)));
-        *(int*)block = 2 * s.Length;
-        char* chars = (char*)(block + 4);
-        for (int i = 0; i < s.Length; i++)
-        {
-            chars[i] = s[i];
-        }
+        int bytes = 2 * new string(psz).Length;
+        int block = (int)@new((uint)(4 + bytes + 2));
+        *(int*)block = bytes;
+        Buffer.MemoryCopy(psz, (void*)(block + 4), bytes, bytes);
         return block + 4;
     }
 
