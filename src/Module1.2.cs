@@ -811,7 +811,7 @@ internal partial class Module1
                 return 1;
             }
 
-            RegCloseKey(hKey);
+            RegCloseKey(*(int*)p);
             return 0;
         }
 

@@ -190,15 +190,22 @@ internal partial class Module1
         {
             return 6;
         }
-        if (dwType == 1u) // REG_SZ
+        try
         {
-            key.SetValue(new string(lpValueName), new string((char*)lpData, 0, (int)cbData / 2).TrimEnd('\0'), RegistryValueKind.String);
+            if (dwType == 1u) // REG_SZ
+            {
+                key.SetValue(new string(lpValueName), new string((char*)lpData, 0, (int)cbData / 2).TrimEnd('\0'), RegistryValueKind.String);
+            }
+            else
+            {
+                byte[] data = new byte[cbData];
+                System.Runtime.InteropServices.Marshal.Copy((IntPtr)lpData, data, 0, (int)cbData);
+                key.SetValue(new string(lpValueName), data, RegistryValueKind.Binary);
+            }
         }
-        else
+        catch (ArgumentException)
         {
-            byte[] data = new byte[cbData];
-            System.Runtime.InteropServices.Marshal.Copy((IntPtr)lpData, data, 0, (int)cbData);
-            key.SetValue(new string(lpValueName), data, RegistryValueKind.Binary);
+            return 87; // ERROR_INVALID_PARAMETER
         }
         return 0;
     }

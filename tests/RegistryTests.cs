@@ -19,6 +19,15 @@ public unsafe class RegistryTests
 			{
 				Assert.Equal("Inbox/2026", written.GetValue("Folder"));
 			}
+			HKEY__* parent;
+			CRegistry* registry = Native.New<CRegistry>();
+			fixed (char* key = root, child = "Child", name = new string('n', 16384), data = "x")
+			{
+				Assert.Equal(0, Module1.RegCreateKeyExW((HKEY__*)0x80000001u, key, 0u, null, 0u, 983103u, null, &parent, null));
+				Assert.Equal(0, Module1.WriteRegistryString(registry, parent, child, name, data));
+			}
+			Assert.Equal(6, Module1.RegCloseKey(*(int*)registry));
+			Assert.Equal(0, Module1.RegCloseKey(parent));
 		}
 		finally
 		{
