@@ -133,7 +133,7 @@ internal static unsafe class Program
         return d;
     }
 
-    static Window Win(void* d, int id = 0) => Window.Get(*(int*)((nint)(id == 0 ? d : Module1.cyj((CWnd*)d, id)) + 32));
+    static Window Win(void* d, int id = 0) => Window.Get(*(int*)((nint)(id == 0 ? d : Module1.WndGetDlgItem((CWnd*)d, id)) + 32));
 
     static void Click(void* d, int id, uint check) => Module1.SendMessageW(Win(d, id).Handle, 241u, check, 0);
 

@@ -69,7 +69,7 @@ internal partial class Module1
     internal static unsafe void FreeFirstTreeNode(std.iy* _Al, std.iv* _Ptr)
     {
         std.io* value = (std.io*)((nint)_Ptr + 16);
-        cyz((ATL.w*)value);
+        CStringDestructor((ATL.w*)value);
         delete((void*)_Ptr, 24u);
     }
 
@@ -117,14 +117,14 @@ internal partial class Module1
 
     internal static unsafe void DestroyFirstTreeValue(std.io* p)
     {
-        cyz((ATL.w*)p);
+        CStringDestructor((ATL.w*)p);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsFirstTreeKeyNotLess(std.iq* p, std.iv* _Bound, ATL.w* _Keyval)
     {
         return *((sbyte*)((nint)_Bound + 13)) == 0
-               && cyt(_Keyval, cyy((ATL.dj*)((nint)_Bound + 16))) >= 0;
+               && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
     }
 
     internal static unsafe void SerializeGridItemPointers(CArchive* ar, CBCGPGridItem** pElements, int nCount)
@@ -153,7 +153,7 @@ internal partial class Module1
                     }
 
                     uint chunkCount = (uint)chunk;
-                    dec(ar, cursor, chunkCount * 4u);
+                    ArchiveWrite(ar, cursor, chunkCount * 4u);
                     remaining -= chunkCount;
                     cursor = (CBCGPGridItem**)((int)(chunkCount * 4u) + (nint)cursor);
                 }
@@ -180,7 +180,7 @@ internal partial class Module1
 
                     uint chunkCount = (uint)chunk;
                     uint chunkBytes = chunkCount * 4u;
-                    if (ded(ar, cursor, chunkBytes) != chunkBytes)
+                    if (ArchiveRead(ar, cursor, chunkBytes) != chunkBytes)
                     {
                         AfxThrowArchiveException(3, 0);
                         break;
@@ -210,7 +210,7 @@ internal partial class Module1
         *(int*)((nint)p + 16) = 0;
         *(int*)((nint)p + 8) = 0;
         *(int*)((nint)p + 4) = 0;
-        deh(*(int*)((nint)p + 20));
+        PlexFreeDataChain(*(int*)((nint)p + 20));
         *(int*)((nint)p + 20) = 0;
     }
 
@@ -246,7 +246,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetWelcomeScreenRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void WelcomeScreenDoDataExchange(CDlgPstTo365WelcomeScreen* p, CDataExchange* pDX)
@@ -270,20 +270,20 @@ internal partial class Module1
                 return 1;
         }
 
-        return dfp((CBCGPDialog*)p, pMsg);
+        return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
     }
 
     internal static unsafe void WelcomeScreenOnSize(CDlgPstTo365WelcomeScreen* p, uint nType, int cx, int cy)
     {
-        dfb((CBCGPDialog*)p, nType, cx, cy);
-        CWnd* wnd = cyj((CWnd*)p, 1001);
+        BCGPDialogOnSize((CBCGPDialog*)p, nType, cx, cy);
+        CWnd* wnd = WndGetDlgItem((CWnd*)p, 1001);
         if (*((byte*)((nint)p + 11036)) != 0)
         {
             if (wnd != null)
             {
                 int left = cx - 70;
                 int top = cy - 40;
-                dal(wnd, left, top, cx - 10 - left, cy - 20 - top, 1);
+                WndMoveWindow(wnd, left, top, cx - 10 - left, cy - 20 - top, 1);
             }
         }
         else
@@ -296,13 +296,13 @@ internal partial class Module1
                     {
                         int left = cx - 110;
                         int top = cy - 30;
-                        dal(wnd, left, top, cx - 10 - left, cy - 10 - top, 1);
+                        WndMoveWindow(wnd, left, top, cx - 10 - left, cy - 10 - top, 1);
                     }
                     else
                     {
                         int left = cx - 110;
                         int top = cy - 35;
-                        dal(wnd, left, top, cx - 10 - left, cy - 15 - top, 1);
+                        WndMoveWindow(wnd, left, top, cx - 10 - left, cy - 15 - top, 1);
                     }
                 }
                 else
@@ -310,7 +310,7 @@ internal partial class Module1
                     int left = cx - 93;
                     int middle = cy / 2;
                     int top = middle + 50;
-                    dal(wnd, left, top, cx - 10 - left, middle + 70 - top, 1);
+                    WndMoveWindow(wnd, left, top, cx - 10 - left, middle + 70 - top, 1);
                 }
             }
 
@@ -321,13 +321,13 @@ internal partial class Module1
                 {
                     int left = cx - 325;
                     int top = cy - 30;
-                    dal((CWnd*)((nint)p + 7880), left, top, left + 200 - left, cy - 10 - top, 1);
+                    WndMoveWindow((CWnd*)((nint)p + 7880), left, top, left + 200 - left, cy - 10 - top, 1);
                 }
                 else
                 {
                     int left = cx - 325;
                     int top = cy - 35;
-                    dal((CWnd*)((nint)p + 7880), left, top, cx - 125 - left, cy - 15 - top, 1);
+                    WndMoveWindow((CWnd*)((nint)p + 7880), left, top, cx - 125 - left, cy - 15 - top, 1);
                 }
             }
         }
@@ -340,12 +340,12 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetListCtrlExRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void DestroyListCtrlEx(CBCGPListCtrlEx* p)
     {
-        dfq((CBCGPListCtrl*)p);
+        BCGPListCtrlDestructor((CBCGPListCtrl*)p);
     }
 
     internal static unsafe void RecoveryProgressDoDataExchange(CDlgRecoveryProgress* p, CDataExchange* pDX)
@@ -365,7 +365,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyListItemUpdationInfo(ListItemUpdationInfo* p)
     {
-        cyz((ATL.w*)((nint)p + 8));
+        CStringDestructor((ATL.w*)((nint)p + 8));
     }
 
     internal static unsafe int RecoveryProgressPreTranslateMessage(CDlgRecoveryProgress* p, tagMSG* pMsg)
@@ -377,7 +377,7 @@ internal partial class Module1
                 return 1;
         }
 
-        return dfp((CBCGPDialog*)p, pMsg);
+        return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
     }
 
     internal static unsafe void SetupRecoveryProgressList(CDlgRecoveryProgress* p)
@@ -392,7 +392,7 @@ internal partial class Module1
             return 0;
         }
 
-        if (dhb((CBCGPInternalScrollBarWrapper*)p, message, wParam, lParam) != 0)
+        if (BCGPInternalScrollBarWrapperFilterMessage((CBCGPInternalScrollBarWrapper*)p, message, wParam, lParam) != 0)
         {
             return 1;
         }
@@ -411,7 +411,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetSaveAsRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void SaveAsDoDataExchange(CDlgSaveAs* p, CDataExchange* pDX)
@@ -429,47 +429,47 @@ internal partial class Module1
 
     internal static unsafe void SaveAsOnOK(CDlgSaveAs* p)
     {
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1041) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 1;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1042) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1042) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 2;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1059) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1059) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 3;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1060) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1060) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 4;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1061) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1061) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 5;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1062) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1062) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 6;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1063) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1063) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 7;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)cyj((CWnd*)p, 1064) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1064) + 32))), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 8;
         }
 
-        cyh((CBCGPDialog*)p);
+        BCGPDialogOnOK((CBCGPDialog*)p);
     }
 
     internal static unsafe void SaveAsOnOption1(CDlgSaveAs* p)
@@ -510,7 +510,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetShowGroupOptionsRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void ShowGroupOptionsDoDataExchange(CDlgShowGroupOptions* p, CDataExchange* pDX)
@@ -533,7 +533,7 @@ internal partial class Module1
 
     internal static unsafe void AdjustReportCtrlRowHeight(CBCGPReportCtrlEX1* p)
     {
-        deu((CBCGPGridCtrl*)p);
+        BCGPGridCtrlScaleMetrics((CBCGPGridCtrl*)p);
         if (*(int*)((nint)p + 4028) != 0)
         {
             *(int*)((nint)p + 4076) = *(int*)((nint)p + 4076) * 3;
@@ -548,12 +548,12 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetReportCtrlRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void DestroyReportCtrl(CBCGPReportCtrlEX1* p)
     {
-        ddq((CBCGPGridCtrl*)p);
+        BCGPGridCtrlDestructor((CBCGPGridCtrl*)p);
     }
 
     internal static unsafe void SourceTargetMappingDoDataExchange(CDlgSourceTargetMapping* p, CDataExchange* pDX)
@@ -570,22 +570,22 @@ internal partial class Module1
 
     internal static unsafe void DestroyGridItemExCombo(CBCGPGridItemExCombo1* p)
     {
-        dgq((CBCGPGridItem*)p);
+        BCGPGridItemDestructor((CBCGPGridItem*)p);
     }
 
     internal static unsafe int SourceTargetMappingPreTranslateMessage(CDlgSourceTargetMapping* p, tagMSG* pMsg)
     {
-        return dfp((CBCGPDialog*)p, pMsg);
+        return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
     }
 
     internal static unsafe void SourceTargetMappingOnOK(CDlgSourceTargetMapping* p)
     {
-        daw((CDialog*)p);
+        DialogOnOK((CDialog*)p);
     }
 
     internal static unsafe CRuntimeClass* GetAppRuntimeClass()
     {
-        return dhz();
+        return AppGetThisClass();
     }
 
     internal static unsafe AFX_MSGMAP* AppGetMessageMap(CKernelForPstPasswordApp* p)
@@ -600,7 +600,7 @@ internal partial class Module1
 
     internal static unsafe void DestroySecondTreeValue(std.kn* p)
     {
-        cyz((ATL.w*)p);
+        CStringDestructor((ATL.w*)p);
     }
 
     internal static unsafe std.km* ConstructSecondTree(std.km* p)
@@ -676,7 +676,7 @@ internal partial class Module1
     internal static unsafe bool IsSecondTreeKeyNotLess(std.kq* p, std.kr* _Bound, ATL.w* _Keyval)
     {
         return *((sbyte*)((nint)_Bound + 13)) == 0
-               && cyt(_Keyval, cyy((ATL.dj*)((nint)_Bound + 16))) >= 0;
+               && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
     }
 
     internal static unsafe void EraseSecondTree(std.ks* p, std.ku* _Al, std.kr* _Rootnode)
@@ -697,7 +697,7 @@ internal partial class Module1
     internal static unsafe void FreeSecondTreeNode(std.ku* _Al, std.kr* _Ptr)
     {
         std.kn* value = (std.kn*)((nint)_Ptr + 16);
-        cyz((ATL.w*)value);
+        CStringDestructor((ATL.w*)value);
         delete((void*)_Ptr, 24u);
     }
 
@@ -748,7 +748,7 @@ internal partial class Module1
 
     internal static unsafe CRuntimeClass* GetRegistrationRuntimeClass()
     {
-        return cyq();
+        return GetThisClass();
     }
 
     internal static unsafe void RegistrationDoDataExchange(CNewRegistrationOnline* p, CDataExchange* pDX)
@@ -774,17 +774,17 @@ internal partial class Module1
                 return 1;
         }
 
-        return dfp((CBCGPDialog*)p, pMsg);
+        return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
     }
 
     internal static unsafe void RegistrationOnOK(CNewRegistrationOnline* p)
     {
-        daw((CDialog*)p);
+        DialogOnOK((CDialog*)p);
     }
 
     internal static unsafe void RegistrationOnCancel(CNewRegistrationOnline* p)
     {
-        den((CDialog*)p);
+        DialogOnCancel((CDialog*)p);
     }
 
     internal static unsafe void RegistrationOnNotify(CNewRegistrationOnline* p)
@@ -847,7 +847,7 @@ internal partial class Module1
     internal static unsafe bool AreStringsDifferent(char* psz1, ATL.w* str2)
     {
         int different;
-        if (cyt(str2, psz1) == 0)
+        if (CStringCompare(str2, psz1) == 0)
         {
             different = 0;
         }
@@ -926,12 +926,12 @@ internal partial class Module1
 
     internal static unsafe void DestroyVisualManager(CVisualManager2013WithCaptionIcon* p)
     {
-        djr((CBCGPVisualManager2013*)p);
+        BCGPVisualManager2013Destructor((CBCGPVisualManager2013*)p);
     }
 
     internal static unsafe CRuntimeClass* GetVisualManagerRuntimeClass()
     {
-        return djp();
+        return VisualManagerGetThisClass();
     }
 
     internal static void CheckAndWaitPtr(CCommonAsposeManager pCCommonAsposeManager)
@@ -948,24 +948,24 @@ internal partial class Module1
 
     internal static unsafe void FormatedStringForFolderAndFileName(ATL.w* strData)
     {
-        dfl(strData, '\r');
-        dfl(strData, '\t');
-        dfl(strData, '\n');
-        dfl(strData, '/');
-        dfl(strData, '*');
-        dfl(strData, '?');
-        dfl(strData, '<');
-        dfl(strData, '>');
-        dfl(strData, '|');
-        dfl(strData, ':');
-        dfl(strData, '\\');
-        dfl(strData, '\"');
-        dfi(strData);
-        dfh(strData);
+        CStringRemove(strData, '\r');
+        CStringRemove(strData, '\t');
+        CStringRemove(strData, '\n');
+        CStringRemove(strData, '/');
+        CStringRemove(strData, '*');
+        CStringRemove(strData, '?');
+        CStringRemove(strData, '<');
+        CStringRemove(strData, '>');
+        CStringRemove(strData, '|');
+        CStringRemove(strData, ':');
+        CStringRemove(strData, '\\');
+        CStringRemove(strData, '\"');
+        CStringTrimRight(strData);
+        CStringTrimLeft(strData);
         byte controlChar = 0;
         do
         {
-            dfl(strData, (char)controlChar);
+            CStringRemove(strData, (char)controlChar);
             controlChar = (byte)(controlChar + 1u);
         }
         while (controlChar < 32u);
@@ -1021,13 +1021,13 @@ internal partial class Module1
 
     internal static unsafe int ProgressDlgOnUpdatePosition(CBCGPProgressDlgEx* p, uint wParam, int lParam)
     {
-        djt((CBCGPProgressDlg*)p, (int)wParam);
+        BCGPProgressDlgSetPos((CBCGPProgressDlg*)p, (int)wParam);
         return 0;
     }
 
     internal static unsafe int ProgressDlgOnInitDialog(CBCGPProgressDlgEx* p)
     {
-        dju((CBCGPProgressDlg*)p);
+        BCGPProgressDlgOnInitDialog((CBCGPProgressDlg*)p);
         bvc = *(int*)((nint)p + 32);
         return 1;
     }
@@ -1035,7 +1035,7 @@ internal partial class Module1
     internal static unsafe void ProgressDlgOnDestroy(CBCGPProgressDlgEx* p)
     {
         bvc = 0;
-        dfv((CWnd*)p);
+        WndBaseHandler((CWnd*)p);
     }
 
     [System.Security.SecuritySafeCritical]

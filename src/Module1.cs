@@ -7,7 +7,7 @@ internal partial class Module1
 {
 	internal static unsafe CRuntimeClass* GetGroupToMemberMappingRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void GroupToMemberMappingDoDataExchange(CDlgGroupToMemberMapping* p, CDataExchange* pDX)
@@ -53,7 +53,7 @@ internal partial class Module1
 
 	internal static unsafe CRuntimeClass* GetLicenseConsumedDetailRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void LicenseConsumedDetailDoDataExchange(CDlgLicenseConsumedDetail* p, CDataExchange* pDX)
@@ -77,7 +77,7 @@ internal partial class Module1
 	internal static unsafe void* AllocateAligned(uint _Bytes)
 	{
 		// The 35 extra bytes cover 31 bytes of alignment slack plus 4 bytes for the saved block
-		// pointer; a sum that wraps past uint.MaxValue is not greater than _Bytes and goes to byq.
+		// pointer; a sum that wraps past uint.MaxValue is not greater than _Bytes and goes to _Xlength_error.
 		uint total = _Bytes + 35u;
 		if (total <= _Bytes)
 		{
@@ -145,13 +145,13 @@ internal partial class Module1
 
 	internal static unsafe int InsertListItem(CListCtrl* p, int nItem, char* lpszItem)
 	{
-		return bzd(p, 1u, nItem, lpszItem, 0u, 0u, 0, 0);
+		return ListCtrlInsertItem(p, 1u, nItem, lpszItem, 0u, 0u, 0, 0);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool StringNotEquals(ATL.w* str1, char* psz2)
 	{
-		return cyt(str1, psz2) != 0;
+		return CStringCompare(str1, psz2) != 0;
 	}
 
 	internal static unsafe void CheckObject(CObject* p)
@@ -180,7 +180,7 @@ internal partial class Module1
 
 	internal static unsafe void ButtonFullColourDrawItem(CButtonFullColour* p)
 	{
-		dat((CBCGPButton*)p);
+		BCGPButtonDrawItem((CBCGPButton*)p);
 	}
 
 	internal static unsafe void ButtonFullColourDrawText(CButtonFullColour* p, CDC* pDC, CRect* rectClient, uint uiState)
@@ -189,24 +189,24 @@ internal partial class Module1
 
 	internal static unsafe void ButtonFullColourFillBackground(CButtonFullColour* p, CDC* pDC, CRect* rectClient)
 	{
-		if (daf((CBCGPButton*)p) != 0)
+		if (BCGPButtonIsChecked((CBCGPButton*)p) != 0)
 		{
-			dag(pDC, (tagRECT*)rectClient, (uint)(*(int*)((nint)p + 3148)));
+			DCFillSolidRect(pDC, (tagRECT*)rectClient, (uint)(*(int*)((nint)p + 3148)));
 		}
 		else
 		{
-			dag(pDC, (tagRECT*)rectClient, (uint)(*(int*)((nint)p + 3144)));
+			DCFillSolidRect(pDC, (tagRECT*)rectClient, (uint)(*(int*)((nint)p + 3144)));
 		}
 	}
 
 	internal static unsafe CRuntimeClass* GetEditExRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void EditExPreSubclassWindow(CBCGPEditEx* p)
 	{
-		ddo((CBCGPEdit*)p);
+		BCGPEditPreSubclassWindow((CBCGPEdit*)p);
 	}
 
 	internal static unsafe void Filters365DoDataExchange(CDlg365Filters* p, CDataExchange* pDX)
@@ -234,78 +234,78 @@ internal partial class Module1
 
 	internal static unsafe void ProgressDlgExOnClose(CBCGPProgressDlgEx* p)
 	{
-		dbc((CBCGPProgressDlg*)p);
+		BCGPProgressDlgOnClose((CBCGPProgressDlg*)p);
 	}
 
 	internal static unsafe void Filters365OnCheckBox1012(CDlg365Filters* p)
 	{
 		// Message 240 is BM_GETCHECK; controls 1013 and 1014 follow checkbox 1012's state.
-		if (SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1012) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1012) + 32), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1013), 1);
-			dbs(cyj((CWnd*)p, 1014), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1013), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1014), 1);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1013), 0);
-			dbs(cyj((CWnd*)p, 1014), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1013), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1014), 0);
 		}
 	}
 
 	internal static unsafe void Filters365OnCheckBox1015(CDlg365Filters* p)
 	{
-		if (SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1016), 1);
-			dbs(cyj((CWnd*)p, 1017), 1);
-			dbs(cyj((CWnd*)p, 1018), 1);
-			dbs(cyj((CWnd*)p, 1019), 1);
-			dbs(cyj((CWnd*)p, 1020), 1);
-			dbs(cyj((CWnd*)p, 1021), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1016), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1017), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1018), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1019), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1020), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1021), 1);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1016), 0);
-			dbs(cyj((CWnd*)p, 1017), 0);
-			dbs(cyj((CWnd*)p, 1018), 0);
-			dbs(cyj((CWnd*)p, 1019), 0);
-			dbs(cyj((CWnd*)p, 1020), 0);
-			dbs(cyj((CWnd*)p, 1021), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1016), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1017), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1018), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1019), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1020), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1021), 0);
 		}
 	}
 
 	internal static unsafe void Filters365OnCheckBox1033(CDlg365Filters* p)
 	{
-		if (SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1033) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1033) + 32), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1034), 1);
-			dbs(cyj((CWnd*)p, 1060), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1034), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1060), 1);
 			// 1060 is enabled first and its handler is rerun so that 1034 follows 1060's check
 			// state. When 1033 is cleared, both are set to 0 regardless.
 			Filters365OnCheckBox1060(p);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1034), 0);
-			dbs(cyj((CWnd*)p, 1060), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1034), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1060), 0);
 		}
 	}
 
 	internal static unsafe void Filters365Default(CDlg365Filters* p)
 	{
-		daw((CDialog*)p);
+		DialogOnOK((CDialog*)p);
 	}
 
 	internal static unsafe void Filters365OnCheckBox1060(CDlg365Filters* p)
 	{
 		// 1034 is the inverse of checkbox 1060: 0 while 1060 is checked, 1 while it is clear.
-		if (SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1060) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1060) + 32), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1034), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1034), 0);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1034), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1034), 1);
 		}
 	}
 
@@ -356,7 +356,7 @@ internal partial class Module1
 	{
 		// A node whose byte at +13 is set never qualifies; other nodes qualify when the key
 		// compares greater than or equal to the node's key at +16.
-		return *(sbyte*)((nint)_Bound + 13) == 0 && cyt(_Keyval, cyy((ATL.dj*)((nint)_Bound + 16))) >= 0;
+		return *(sbyte*)((nint)_Bound + 13) == 0 && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
 	}
 
 	internal static unsafe std.ge* AllocateMappingPairs(std.gl* p, uint _Count)
@@ -407,7 +407,7 @@ internal partial class Module1
 	{
 		// The node's key string is destroyed, then the node is pushed onto the free list at +16
 		// and the count at +12 drops by one.
-		cyz((ATL.w*)((nint)A_0 + 8));
+		CStringDestructor((ATL.w*)((nint)A_0 + 8));
 		*(int*)A_0 = *(int*)((nint)p + 16);
 		*(int*)((nint)p + 16) = (int)A_0;
 		*(int*)((nint)p + 12) = *(int*)((nint)p + 12) + -1;
@@ -462,7 +462,7 @@ internal partial class Module1
 	internal static unsafe COleVariant* CreateOleVariantFromString(COleVariant* p, char* lpszSrc)
 	{
 		*(short*)p = 0;
-		ddl(p, lpszSrc);
+		OleVariantAssign(p, lpszSrc);
 		return p;
 	}
 
@@ -487,7 +487,7 @@ internal partial class Module1
 					// Chunks are capped at 0x1FFFFFFF elements so chunk * 4 bytes always fits in a
 					// uint.
 					uint chunk = remaining >= 536870911u ? 536870911u : remaining;
-					dec(ar, (void*)current, chunk * 4u);
+					ArchiveWrite(ar, (void*)current, chunk * 4u);
 					remaining -= chunk;
 					current = (CBCGPGridRow**)((int)(chunk * 4u) + (nint)current);
 				}
@@ -506,7 +506,7 @@ internal partial class Module1
 					uint byteCount = chunk * 4u;
 					// A short read means the archive ended early, and it is reported as an archive
 					// exception with cause 3.
-					if (ded(ar, (void*)current, byteCount) != byteCount)
+					if (ArchiveRead(ar, (void*)current, byteCount) != byteCount)
 					{
 						AfxThrowArchiveException(3, 0);
 						return;
@@ -534,7 +534,7 @@ internal partial class Module1
 		*(int*)((nint)p + 16) = 0;
 		*(int*)((nint)p + 8) = 0;
 		*(int*)((nint)p + 4) = 0;
-		deh(*(int*)((nint)p + 20));
+		PlexFreeDataChain(*(int*)((nint)p + 20));
 		*(int*)((nint)p + 20) = 0;
 	}
 
@@ -555,7 +555,7 @@ internal partial class Module1
 				do
 				{
 					uint chunk = remaining >= 536870911u ? 536870911u : remaining;
-					dec(ar, (void*)current, chunk * 4u);
+					ArchiveWrite(ar, (void*)current, chunk * 4u);
 					remaining -= chunk;
 					current = (int*)((int)(chunk * 4u) + (nint)current);
 				}
@@ -574,7 +574,7 @@ internal partial class Module1
 					uint byteCount = chunk * 4u;
 					// A read returning fewer bytes than requested throws archive exception 3
 					// instead of leaving the rest of the buffer unfilled.
-					if (ded(ar, (void*)current, byteCount) != byteCount)
+					if (ArchiveRead(ar, (void*)current, byteCount) != byteCount)
 					{
 						AfxThrowArchiveException(3, 0);
 						return;
@@ -590,7 +590,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool StringEquals(ATL.w* str1, ATL.w* str2)
 	{
-		return cyt(str1, cyy((ATL.dj*)str2)) == 0;
+		return CStringCompare(str1, CStringGetString((ATL.dj*)str2)) == 0;
 	}
 
 	internal static unsafe ATL.w* StringMapGetNextKey(x* p, __POSITION** rPosition)
@@ -622,7 +622,7 @@ internal partial class Module1
 		*(int*)((nint)p + 16) = 0;
 		*(int*)((nint)p + 8) = 0;
 		*(int*)((nint)p + 4) = 0;
-		deh(*(int*)((nint)p + 20));
+		PlexFreeDataChain(*(int*)((nint)p + 20));
 		*(int*)((nint)p + 20) = 0;
 	}
 
@@ -635,7 +635,7 @@ internal partial class Module1
 			{
 				// Each key string is destroyed before moving on, because the nodes' memory is
 				// freed in bulk through the block chain afterwards.
-				cyz((ATL.w*)((nint)node + 8));
+				CStringDestructor((ATL.w*)((nint)node + 8));
 				node = (x.CNode*)(*(int*)node);
 			}
 			while (node != null);
@@ -644,7 +644,7 @@ internal partial class Module1
 		*(int*)((nint)p + 16) = 0;
 		*(int*)((nint)p + 8) = 0;
 		*(int*)((nint)p + 4) = 0;
-		deh(*(int*)((nint)p + 20));
+		PlexFreeDataChain(*(int*)((nint)p + 20));
 		*(int*)((nint)p + 20) = 0;
 	}
 
@@ -661,7 +661,7 @@ internal partial class Module1
 
 	internal static unsafe CRuntimeClass* GetAbout365RuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void About365DoDataExchange(CDlgAbout365* p, CDataExchange* pDX)
@@ -680,7 +680,7 @@ internal partial class Module1
 
 	internal static unsafe void About365Default(CDlgAbout365* p)
 	{
-		den((CDialog*)p);
+		DialogOnCancel((CDialog*)p);
 	}
 
 	internal static unsafe int LoadBitmapResource(CBitmap* p, uint nIDResource)
@@ -688,32 +688,32 @@ internal partial class Module1
 		// Only the low word is used as the resource ID. Type 2 is RT_BITMAP, so the module holding
 		// that bitmap is searched.
 		ushort resourceId = (ushort)nIDResource;
-		return dek((CGdiObject*)p, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
+		return GdiObjectAttach((CGdiObject*)p, (void*)LoadBitmapW(AfxFindResourceHandle(resourceId, 2), resourceId));
 	}
 
 	internal static unsafe void Explorer1Default(CExplorer1* p)
 	{
-		czk((CWnd*)p);
+		WndDefault((CWnd*)p);
 	}
 
 	internal static unsafe CRuntimeClass* GetExplorer1RuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void ImapInfoDestructor(ST_IMAP_INFO* p)
 	{
-		cyz((ATL.w*)((nint)p + 8));
+		CStringDestructor((ATL.w*)((nint)p + 8));
 	}
 
 	internal static unsafe void GridCtrlFilter1Destructor(CBCGPGridCtrlFilter1* p)
 	{
-		ddq((CBCGPGridCtrl*)p);
+		BCGPGridCtrlDestructor((CBCGPGridCtrl*)p);
 	}
 
 	internal static unsafe void EditEx1PreSubclassWindow(CBCGPEditEx1* p)
 	{
-		ddo((CBCGPEdit*)p);
+		BCGPEditPreSubclassWindow((CBCGPEdit*)p);
 	}
 
 	internal static unsafe void MailBoxSelectionDoDataExchange(CDlgMailBoxSelection* p, CDataExchange* pDX)
@@ -735,7 +735,7 @@ internal partial class Module1
 
 	internal static unsafe int MailBoxSelectionOnMessage(CDlgMailBoxSelection* p, uint wp, int lParam)
 	{
-		den((CDialog*)p);
+		DialogOnCancel((CDialog*)p);
 		return 1;
 	}
 
@@ -748,7 +748,7 @@ internal partial class Module1
 		{
 			return 1;
 		}
-		return dfp((CBCGPDialog*)p, pMsg);
+		return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
 	}
 
 	internal static unsafe void MailBoxSelectionUpdateControls(CDlgMailBoxSelection* p)
@@ -757,26 +757,26 @@ internal partial class Module1
 		// sits 32 bytes into a CWnd.
 		if (SendMessageW(*(int*)((nint)p + 14800), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1011), 1);
-			dbs(cyj((CWnd*)p, 1001), 1);
-			dbs(cyj((CWnd*)p, 1004), 1);
-			dbs(cyj((CWnd*)p, 1030), 1);
-			dbs(cyj((CWnd*)p, 1005), 1);
-			dbs(cyj((CWnd*)p, 1006), 1);
-			dbs(cyj((CWnd*)p, 1015), 0);
-			dbs(cyj((CWnd*)p, 1010), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1011), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1001), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1004), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1030), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1005), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1006), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1015), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1010), 0);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1011), 0);
-			dbs(cyj((CWnd*)p, 1001), 0);
-			dbs(cyj((CWnd*)p, 1004), 0);
-			dbs(cyj((CWnd*)p, 1030), 0);
-			dbs(cyj((CWnd*)p, 1005), 0);
-			dbs(cyj((CWnd*)p, 1006), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1011), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1001), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1004), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1030), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1005), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1006), 0);
 			// On the unchecked side, 1015's own rule is rerun so that 1010 matches 1015's check
 			// state. On the checked side, 1010 is simply set to 0.
-			dbs(cyj((CWnd*)p, 1015), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1015), 1);
 			MailBoxSelectionOnCheckBox1015(p);
 		}
 	}
@@ -797,13 +797,13 @@ internal partial class Module1
 
 	internal static unsafe void MailBoxSelectionOnCheckBox1015(CDlgMailBoxSelection* p)
 	{
-		if (SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
+		if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1015) + 32), 240u, 0u, 0) != 0)
 		{
-			dbs(cyj((CWnd*)p, 1010), 1);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1010), 1);
 		}
 		else
 		{
-			dbs(cyj((CWnd*)p, 1010), 0);
+			WndEnableWindow(WndGetDlgItem((CWnd*)p, 1010), 0);
 		}
 	}
 
@@ -815,12 +815,12 @@ internal partial class Module1
 		}
 		// This returns 1 for equal strings and 0 otherwise; it is an equality test, not an
 		// ordering.
-		return (byte)(cyt(pElement1, cyy((ATL.dj*)pElement2)) == 0 ? 1 : 0);
+		return (byte)(CStringCompare(pElement1, CStringGetString((ATL.dj*)pElement2)) == 0 ? 1 : 0);
 	}
 
 	internal static unsafe CRuntimeClass* GetMfaOrLegacyAuthRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void MfaOrLegacyAuthDoDataExchange(CDlgMfaOrLagasyAuth* p, CDataExchange* pDX)
@@ -834,24 +834,24 @@ internal partial class Module1
 
 	internal static unsafe int MfaOrLegacyAuthOnInitDialog(CDlgMfaOrLagasyAuth* p)
 	{
-		cyl((CBCGPDialog*)p);
+		BCGPDialogOnInitDialog((CBCGPDialog*)p);
 		// Radio button 1042 starts checked.
-		SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1042) + 32), 241u, 1u, 0);
+		SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1042) + 32), 241u, 1u, 0);
 		return 1;
 	}
 
 	internal static unsafe void MfaOrLegacyAuthOnOK(CDlgMfaOrLagasyAuth* p)
 	{
-		// The state of 1041 is read into +4584 before dfc runs, so it is captured while the
+		// The state of 1041 is read into +4584 before BCGPDialogOnOK runs, so it is captured while the
 		// controls still exist.
-		byte isChecked = (byte)(SendMessageW(*(int*)((nint)cyj((CWnd*)p, 1041) + 32), 240u, 0u, 0) != 0 ? 1 : 0);
+		byte isChecked = (byte)(SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32), 240u, 0u, 0) != 0 ? 1 : 0);
 		*(byte*)((nint)p + 4584) = isChecked;
-		dfc((CBCGPDialog*)p);
+		BCGPDialogOnOK((CBCGPDialog*)p);
 	}
 
 	internal static unsafe CRuntimeClass* GetNewRegistrationUrlRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void NewRegistrationUrlDoDataExchange(CDlgNewRegistrationURL* p, CDataExchange* pDX)
@@ -873,12 +873,12 @@ internal partial class Module1
 		{
 			return 1;
 		}
-		return dfp((CBCGPDialog*)p, pMsg);
+		return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
 	}
 
 	internal static unsafe CRuntimeClass* GetPleaseWaitRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void PleaseWaitDoDataExchange(CDlgPleaseWaitDlg* p, CDataExchange* pDX)
@@ -893,7 +893,7 @@ internal partial class Module1
 
 	internal static unsafe int PleaseWaitOnInitDialog(CDlgPleaseWaitDlg* p)
 	{
-		cyl((CBCGPDialog*)p);
+		BCGPDialogOnInitDialog((CBCGPDialog*)p);
 		// Timer 1 fires once per second; +4716 is set to 1 after the timer starts.
 		SetTimer(*(int*)((nint)p + 32), 1u, 1000u, 0);
 		*(int*)((nint)p + 4716) = 1;
@@ -907,7 +907,7 @@ internal partial class Module1
 		{
 			return 1;
 		}
-		return dfp((CBCGPDialog*)p, pMsg);
+		return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
 	}
 
 	internal static unsafe void PleaseWaitOnTimer(CDlgPleaseWaitDlg* p, uint nIDEvent)
@@ -915,12 +915,12 @@ internal partial class Module1
 		// Each tick sends message 1029 to control 1035, whose handle is at +4616, 32 bytes past
 		// its object at +4584.
 		SendMessageW(*(int*)((nint)p + 4616), 1029u, 0u, 0);
-		dfv((CWnd*)p);
+		WndBaseHandler((CWnd*)p);
 	}
 
 	internal static unsafe void ReportCtrlExScaleMetrics(CBCGPReportCtrlEX* p)
 	{
-		deu((CBCGPGridCtrl*)p);
+		BCGPGridCtrlScaleMetrics((CBCGPGridCtrl*)p);
 		if (*(int*)((nint)p + 4028) != 0)
 		{
 			*(int*)((nint)p + 4076) = *(int*)((nint)p + 4076) << 1;
@@ -940,7 +940,7 @@ internal partial class Module1
 
 	internal static unsafe void GridCtrlExScaleMetrics(CBCGPGridCtrlEX* p)
 	{
-		deu((CBCGPGridCtrl*)p);
+		BCGPGridCtrlScaleMetrics((CBCGPGridCtrl*)p);
 		*(int*)((nint)p + 1468) = 0;
 		if (*(int*)((nint)p + 4028) != 0)
 		{
@@ -956,17 +956,17 @@ internal partial class Module1
 
 	internal static unsafe CRuntimeClass* GetReportCtrlExRuntimeClass()
 	{
-		return cyq();
+		return GetThisClass();
 	}
 
 	internal static unsafe void ReportCtrlExDestructor(CBCGPReportCtrlEX* p)
 	{
-		dgr((CBCGPReportCtrl*)p);
+		BCGPReportCtrlDestructor((CBCGPReportCtrl*)p);
 	}
 
 	internal static unsafe void GridCtrlExDestructor(CBCGPGridCtrlEX* p)
 	{
-		ddq((CBCGPGridCtrl*)p);
+		BCGPGridCtrlDestructor((CBCGPGridCtrl*)p);
 	}
 
 	internal static unsafe void PstTo365MigrationDoDataExchange(CDlgPstTo365Migration* p, CDataExchange* pDX)
@@ -1010,7 +1010,7 @@ internal partial class Module1
 
 	internal static unsafe void GridItemExComboDestructor(CBCGPGridItemExCombo* p)
 	{
-		dgq((CBCGPGridItem*)p);
+		BCGPGridItemDestructor((CBCGPGridItem*)p);
 	}
 
 	internal static unsafe void MemberMappingAllocatorDestructor(std.z* p)
@@ -1030,14 +1030,14 @@ internal partial class Module1
 		{
 			return 1;
 		}
-		return dfp((CBCGPDialog*)p, pMsg);
+		return BCGPDialogPreTranslateMessage((CBCGPDialog*)p, pMsg);
 	}
 
 	internal static unsafe int PstTo365MigrationOnCreate(CDlgPstTo365Migration* p, tagCREATESTRUCTW* lpCreateStruct)
 	{
 		// Returning -1 from WM_CREATE aborts window creation, so any base failure is passed on.
 		int result = -1;
-		if (dfx((CBCGPDialog*)p, lpCreateStruct) != -1)
+		if (BCGPDialogOnCreate((CBCGPDialog*)p, lpCreateStruct) != -1)
 		{
 			result = 0;
 		}
@@ -1046,7 +1046,7 @@ internal partial class Module1
 
 	internal static unsafe void PstTo365MigrationOnSysCommand(CDlgPstTo365Migration* p, uint nID, int lParam)
 	{
-		dfw((CBCGPDialog*)p, nID, lParam);
+		BCGPDialogOnSysCommand((CBCGPDialog*)p, nID, lParam);
 	}
 
 	internal static unsafe void PstTo365MigrationRunSecondaryHandler(CDlgPstTo365Migration* p)

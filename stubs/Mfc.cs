@@ -99,7 +99,7 @@ internal partial class Module1
     }
 
     // CWnd::GetDlgItem
-    internal static unsafe CWnd* cyj(CWnd* p, int nID)
+    internal static unsafe CWnd* WndGetDlgItem(CWnd* p, int nID)
     {
         Window child = Window.Child(*(int*)((nint)p + 32), nID);
         if (child == null)
@@ -116,13 +116,13 @@ internal partial class Module1
     }
 
     // CWnd::EnableWindow
-    internal static unsafe int dbs(CWnd* p, int bEnable)
+    internal static unsafe int WndEnableWindow(CWnd* p, int bEnable)
     {
         return EnableWindow(*(int*)((nint)p + 32), bEnable);
     }
 
     // CWnd::MoveWindow
-    internal static unsafe void dal(CWnd* p, int x, int y, int nWidth, int nHeight, int bRepaint)
+    internal static unsafe void WndMoveWindow(CWnd* p, int x, int y, int nWidth, int nHeight, int bRepaint)
     {
         Window w = Window.Get(*(int*)((nint)p + 32));
         w.X = x;
@@ -132,143 +132,137 @@ internal partial class Module1
     }
 
     // CDialog::OnOK
-    internal static unsafe void daw(CDialog* p)
+    internal static unsafe void DialogOnOK(CDialog* p)
     {
         EndDialog(*(int*)((nint)p + 32), 1);
     }
 
     // CBCGPDialog::OnOK
-    internal static unsafe void dfc(CBCGPDialog* p)
-    {
-        EndDialog(*(int*)((nint)p + 32), 1);
-    }
-
-    // CBCGPDialog::OnOK, as SaveAs reaches it
-    internal static unsafe void cyh(CBCGPDialog* p)
+    internal static unsafe void BCGPDialogOnOK(CBCGPDialog* p)
     {
         EndDialog(*(int*)((nint)p + 32), 1);
     }
 
     // CDialog::OnCancel
-    internal static unsafe void den(CDialog* p)
+    internal static unsafe void DialogOnCancel(CDialog* p)
     {
         EndDialog(*(int*)((nint)p + 32), 2);
     }
 
     // CBCGPProgressDlg::OnClose
-    internal static unsafe void dbc(CBCGPProgressDlg* p)
+    internal static unsafe void BCGPProgressDlgOnClose(CBCGPProgressDlg* p)
     {
         EndDialog(*(int*)((nint)p + 32), 2);
     }
 
     // CBCGPDialog::OnInitDialog
-    internal static unsafe int cyl(CBCGPDialog* p)
+    internal static unsafe int BCGPDialogOnInitDialog(CBCGPDialog* p)
     {
         return 1;
     }
 
     // CBCGPProgressDlg::OnInitDialog
-    internal static unsafe int dju(CBCGPProgressDlg* p)
+    internal static unsafe int BCGPProgressDlgOnInitDialog(CBCGPProgressDlg* p)
     {
         return 1;
     }
 
     // CBCGPDialog::PreTranslateMessage
-    internal static unsafe int dfp(CBCGPDialog* p, tagMSG* pMsg)
+    internal static unsafe int BCGPDialogPreTranslateMessage(CBCGPDialog* p, tagMSG* pMsg)
     {
         return 0;
     }
 
     // CBCGPDialog::OnCreate
-    internal static unsafe int dfx(CBCGPDialog* p, tagCREATESTRUCTW* lpCreateStruct)
+    internal static unsafe int BCGPDialogOnCreate(CBCGPDialog* p, tagCREATESTRUCTW* lpCreateStruct)
     {
         return 0;
     }
 
     // CBCGPInternalScrollBarWrapper::FilterMessage
-    internal static unsafe int dhb(CBCGPInternalScrollBarWrapper* p, uint message, uint wParam, int lParam)
+    internal static unsafe int BCGPInternalScrollBarWrapperFilterMessage(CBCGPInternalScrollBarWrapper* p, uint message, uint wParam, int lParam)
     {
         return 0;
     }
 
     // CBCGPDialog::OnSize
-    internal static unsafe void dfb(CBCGPDialog* p, uint nType, int cx, int cy)
+    internal static unsafe void BCGPDialogOnSize(CBCGPDialog* p, uint nType, int cx, int cy)
     {
     }
 
     // CBCGPDialog::OnSysCommand
-    internal static unsafe void dfw(CBCGPDialog* p, uint nID, int lParam)
+    internal static unsafe void BCGPDialogOnSysCommand(CBCGPDialog* p, uint nID, int lParam)
     {
     }
 
     // The base handler that OnTimer and OnDestroy end with.
-    internal static unsafe void dfv(CWnd* p)
+    internal static unsafe void WndBaseHandler(CWnd* p)
     {
     }
 
     // CWnd::Default
-    internal static unsafe void czk(CWnd* p)
+    internal static unsafe void WndDefault(CWnd* p)
     {
     }
 
     // CBCGPButton::DrawItem
-    internal static unsafe void dat(CBCGPButton* p)
+    internal static unsafe void BCGPButtonDrawItem(CBCGPButton* p)
     {
     }
 
     // CBCGPEdit::PreSubclassWindow
-    internal static unsafe void ddo(CBCGPEdit* p)
+    internal static unsafe void BCGPEditPreSubclassWindow(CBCGPEdit* p)
     {
     }
 
     // The base grid control's metrics.
-    internal static unsafe void deu(CBCGPGridCtrl* p)
+    internal static unsafe void BCGPGridCtrlScaleMetrics(CBCGPGridCtrl* p)
     {
     }
 
     // The destructors of CBCGPGridCtrl, CBCGPReportCtrl, CBCGPGridItem, CBCGPListCtrl and
     // CBCGPVisualManager2013.
-    internal static unsafe void ddq(CBCGPGridCtrl* p)
+    internal static unsafe void BCGPGridCtrlDestructor(CBCGPGridCtrl* p)
     {
     }
 
-    internal static unsafe void dgr(CBCGPReportCtrl* p)
+    internal static unsafe void BCGPReportCtrlDestructor(CBCGPReportCtrl* p)
     {
     }
 
-    internal static unsafe void dgq(CBCGPGridItem* p)
+    internal static unsafe void BCGPGridItemDestructor(CBCGPGridItem* p)
     {
     }
 
-    internal static unsafe void dfq(CBCGPListCtrl* p)
+    internal static unsafe void BCGPListCtrlDestructor(CBCGPListCtrl* p)
     {
     }
 
-    internal static unsafe void djr(CBCGPVisualManager2013* p)
+    internal static unsafe void BCGPVisualManager2013Destructor(CBCGPVisualManager2013* p)
     {
     }
 
     // CBCGPProgressDlg::SetPos
-    internal static unsafe void djt(CBCGPProgressDlg* p, int nPos)
+    internal static unsafe void BCGPProgressDlgSetPos(CBCGPProgressDlg* p, int nPos)
     {
         Window.Get(*(int*)((nint)p + 32)).Position = nPos;
     }
 
     // CBCGPButton::IsChecked
-    internal static unsafe int daf(CBCGPButton* p)
+    internal static unsafe int BCGPButtonIsChecked(CBCGPButton* p)
     {
         return Window.Get(*(int*)((nint)p + 32)).Check;
     }
 
     // CDC::FillSolidRect
-    internal static unsafe void dag(CDC* p, tagRECT* lpRect, uint clr)
+    internal static unsafe void DCFillSolidRect(CDC* p, tagRECT* lpRect, uint clr)
     {
         *(tagRECT*)((nint)p + 16) = *lpRect;
         *(uint*)((nint)p + 32) = clr;
     }
 
     // CGdiObject::Attach
-    internal static unsafe int dek(CGdiObject* p, void* hObject)
+    internal static unsafe int GdiObjectAttach(CGdiObject* p, void* hObject)
     {
         *(int*)((nint)p + 4) = (int)hObject;
         return hObject != null ? 1 : 0;
@@ -281,7 +275,7 @@ internal partial class Module1
     }
 
     // CListCtrl::InsertItem
-    internal static unsafe int bzd(CListCtrl* p, uint nMask, int nItem, char* lpszItem, uint nState, uint nStateMask, int nImage, int lParam)
+    internal static unsafe int ListCtrlInsertItem(CListCtrl* p, uint nMask, int nItem, char* lpszItem, uint nState, uint nStateMask, int nImage, int lParam)
     {
         Window w = Window.Get(*(int*)((nint)p + 32));
         if (w == null)
@@ -299,19 +293,19 @@ internal partial class Module1
     private static int runtimeClass, appRuntimeClass, visualManagerRuntimeClass;
 
     // The dialogs' shared CRuntimeClass record.
-    internal static unsafe CRuntimeClass* cyq()
+    internal static unsafe CRuntimeClass* GetThisClass()
     {
         return (CRuntimeClass*)Record(ref runtimeClass, (uint)sizeof(CRuntimeClass));
     }
 
     // The application's CRuntimeClass record.
-    internal static unsafe CRuntimeClass* dhz()
+    internal static unsafe CRuntimeClass* AppGetThisClass()
     {
         return (CRuntimeClass*)Record(ref appRuntimeClass, (uint)sizeof(CRuntimeClass));
     }
 
     // The visual manager's CRuntimeClass record.
-    internal static unsafe CRuntimeClass* djp()
+    internal static unsafe CRuntimeClass* VisualManagerGetThisClass()
     {
         return (CRuntimeClass*)Record(ref visualManagerRuntimeClass, (uint)sizeof(CRuntimeClass));
     }
@@ -337,7 +331,7 @@ internal partial class Module1
     }
 
     // CPlex::FreeDataChain: the blocks are chained through their first 4 bytes.
-    internal static unsafe void deh(int p)
+    internal static unsafe void PlexFreeDataChain(int p)
     {
         while (p != 0)
         {
@@ -366,19 +360,19 @@ internal partial class Module1
     }
 
     // CStringW::Compare: ordinal.
-    internal static unsafe int cyt(ATL.w* p, char* psz)
+    internal static unsafe int CStringCompare(ATL.w* p, char* psz)
     {
-        return Math.Sign(string.CompareOrdinal(new string(cyy((ATL.dj*)p)), new string(psz)));
+        return Math.Sign(string.CompareOrdinal(new string(CStringGetString((ATL.dj*)p)), new string(psz)));
     }
 
     // CSimpleStringT::GetString
-    internal static unsafe char* cyy(ATL.dj* p)
+    internal static unsafe char* CStringGetString(ATL.dj* p)
     {
         return (char*)*(int*)p;
     }
 
     // CStringW::~CStringW
-    internal static unsafe void cyz(ATL.w* p)
+    internal static unsafe void CStringDestructor(ATL.w* p)
     {
         delete((void*)*(int*)p);
         *(int*)p = 0;
@@ -391,30 +385,30 @@ internal partial class Module1
     }
 
     // CStringW::Remove
-    internal static unsafe int dfl(ATL.w* p, char chRemove)
+    internal static unsafe int CStringRemove(ATL.w* p, char chRemove)
     {
-        string s = new string(cyy((ATL.dj*)p));
+        string s = new string(CStringGetString((ATL.dj*)p));
         string kept = s.Replace(chRemove.ToString(), "");
         Assign(p, kept);
         return s.Length - kept.Length;
     }
 
     // CStringW::TrimRight
-    internal static unsafe ATL.w* dfi(ATL.w* p)
+    internal static unsafe ATL.w* CStringTrimRight(ATL.w* p)
     {
-        Assign(p, new string(cyy((ATL.dj*)p)).TrimEnd());
+        Assign(p, new string(CStringGetString((ATL.dj*)p)).TrimEnd());
         return p;
     }
 
     // CStringW::TrimLeft
-    internal static unsafe ATL.w* dfh(ATL.w* p)
+    internal static unsafe ATL.w* CStringTrimLeft(ATL.w* p)
     {
-        Assign(p, new string(cyy((ATL.dj*)p)).TrimStart());
+        Assign(p, new string(CStringGetString((ATL.dj*)p)).TrimStart());
         return p;
     }
 
     // COleVariant::operator=(LPCTSTR)
-    internal static unsafe COleVariant* ddl(COleVariant* p, char* lpszSrc)
+    internal static unsafe COleVariant* OleVariantAssign(COleVariant* p, char* lpszSrc)
     {
         VariantClear((tagVARIANT*)p);
         *(short*)p = 8;
@@ -434,7 +428,7 @@ internal partial class Module1
     }
 
     // CArchive::Write: appends, moving to a larger buffer when this one is full.
-    internal static unsafe void dec(CArchive* ar, void* lpBuf, uint nMax)
+    internal static unsafe void ArchiveWrite(CArchive* ar, void* lpBuf, uint nMax)
     {
         int start = *(int*)((nint)ar + 44);
         int used = *(int*)((nint)ar + 36) - start;
@@ -451,7 +445,7 @@ internal partial class Module1
     }
 
     // CArchive::Read: up to nMax bytes from the position; returns how many.
-    internal static unsafe uint ded(CArchive* ar, void* lpBuf, uint nMax)
+    internal static unsafe uint ArchiveRead(CArchive* ar, void* lpBuf, uint nMax)
     {
         int cur = *(int*)((nint)ar + 36);
         uint count = Math.Min(nMax, (uint)(*(int*)((nint)ar + 40) - cur));

@@ -43,7 +43,7 @@ public unsafe class DialogTests
 	void Bound(void* d, params int[] pairs)
 	{
 		for (int i = 0; i < pairs.Length; i += 2)
-			Equal((nint)d + pairs[i + 1], (nint)cyj((CWnd*)d, pairs[i]));
+			Equal((nint)d + pairs[i + 1], (nint)WndGetDlgItem((CWnd*)d, pairs[i]));
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ internal static unsafe class Native
 
 	internal static string Text(void* cstring)
 	{
-		return new string(Module1.cyy((ATL.dj*)cstring));
+		return new string(Module1.CStringGetString((ATL.dj*)cstring));
 	}
 
 	// A dialog object with its window, as CDialog::Create leaves it.
@@ -40,6 +40,6 @@ internal static unsafe class Native
 	// The window of a CWnd object, or of a dialog's control.
 	internal static Window Win(void* cwnd, int id = 0)
 	{
-		return Window.Get(*(int*)((nint)(id == 0 ? cwnd : Module1.cyj((CWnd*)cwnd, id)) + 32));
+		return Window.Get(*(int*)((nint)(id == 0 ? cwnd : Module1.WndGetDlgItem((CWnd*)cwnd, id)) + 32));
 	}
 }
