@@ -71,11 +71,11 @@ internal static unsafe class Program
 
         var p = Dialog<CBCGPProgressDlgEx>(null);
         Module1.ProgressDlgOnInitDialog(p);
-        text = $"bvc is its window {Module1.bvc == *(int*)((nint)p + 32)}; ";
+        text = $"its handle is its window {Module1.ProgressDlgWindow == *(int*)((nint)p + 32)}; ";
         Module1.ProgressDlgOnUpdatePosition(p, 40, 0);
         Module1.ProgressDlgExOnClose(p);
         Module1.ProgressDlgOnDestroy(p);
-        Print("ProgressDlg", p, text + $"update 40: position {Win(p).Position}; close, destroy: bvc {Module1.bvc}");
+        Print("ProgressDlg", p, text + $"update 40: position {Win(p).Position}; close, destroy: handle {Module1.ProgressDlgWindow}");
 
         var about = Dialog<CDlgAbout365>(&Module1.About365DoDataExchange);
         Module1.About365Default(about);

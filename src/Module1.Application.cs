@@ -77,7 +77,7 @@ internal partial class Module1
     {
         if (_Count > 178956970)
         {
-            byq();
+            _Xlength_error();
         }
 
         uint size = _Count * 24;
@@ -258,7 +258,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* WelcomeScreenGetMessageMap(CDlgPstTo365WelcomeScreen* p)
     {
-        return cli();
+        return WelcomeScreenGetThisMessageMap();
     }
 
     internal static unsafe int WelcomeScreenPreTranslateMessage(CDlgPstTo365WelcomeScreen* p, tagMSG* pMsg)
@@ -360,7 +360,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* RecoveryProgressGetMessageMap(CDlgRecoveryProgress* p)
     {
-        return cmc();
+        return RecoveryProgressGetThisMessageMap();
     }
 
     internal static unsafe void DestroyListItemUpdationInfo(ListItemUpdationInfo* p)
@@ -424,7 +424,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* SaveAsGetMessageMap(CDlgSaveAs* p)
     {
-        return cnd();
+        return SaveAsGetThisMessageMap();
     }
 
     internal static unsafe void SaveAsOnOK(CDlgSaveAs* p)
@@ -520,7 +520,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* ShowGroupOptionsGetMessageMap(CDlgShowGroupOptions* p)
     {
-        return cnx();
+        return ShowGroupOptionsGetThisMessageMap();
     }
 
     internal static unsafe void DestroyAppLists(CKernelForPstPasswordApp* p)
@@ -565,7 +565,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* SourceTargetMappingGetMessageMap(CDlgSourceTargetMapping* p)
     {
-        return coo();
+        return SourceTargetMappingGetThisMessageMap();
     }
 
     internal static unsafe void DestroyGridItemExCombo(CBCGPGridItemExCombo1* p)
@@ -590,12 +590,12 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* AppGetMessageMap(CKernelForPstPasswordApp* p)
     {
-        return cpi();
+        return AppGetThisMessageMap();
     }
 
     internal static unsafe void DestroySecondTree(std.km* p)
     {
-        cqg((std.ks*)p, (std.ku*)p);
+        TidySecondTree((std.ks*)p, (std.ku*)p);
     }
 
     internal static unsafe void DestroySecondTreeValue(std.kn* p)
@@ -634,7 +634,7 @@ internal partial class Module1
     {
         if (_Count > 178956970)
         {
-            byq();
+            _Xlength_error();
         }
 
         uint size = _Count * 24;
@@ -762,7 +762,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* RegistrationGetMessageMap(CNewRegistrationOnline* p)
     {
-        return crt();
+        return RegistrationGetThisMessageMap();
     }
 
     internal static unsafe int RegistrationPreTranslateMessage(CNewRegistrationOnline* p, tagMSG* pMsg)
@@ -840,7 +840,7 @@ internal partial class Module1
 
     internal static unsafe void RegisterStaticCleanup1()
     {
-        _atexit_m(&csg);
+        _atexit_m(&StaticCleanup1);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -910,18 +910,18 @@ internal partial class Module1
 
     internal static unsafe std.ios_base* SetHexBase(std.ios_base* _Iosbase)
     {
-        dis(_Iosbase, 2048, 3584);
+        IosBaseSetf(_Iosbase, 2048, 3584);
         return _Iosbase;
     }
 
     internal static unsafe void RegisterStaticCleanup2()
     {
-        _atexit_m(&ctd);
+        _atexit_m(&StaticCleanup2);
     }
 
     internal static unsafe void RegisterStaticCleanup3()
     {
-        _atexit_m(&ctf);
+        _atexit_m(&StaticCleanup3);
     }
 
     internal static unsafe void DestroyVisualManager(CVisualManager2013WithCaptionIcon* p)
@@ -974,8 +974,8 @@ internal partial class Module1
     internal static unsafe void DestroyStreamObject(std.lv* p)
     {
         std.lv* value = (std.lv*)((nint)p + 80);
-        cuz(value);
-        dix((std.me*)value);
+        BasicOstreamDestructor(value);
+        BasicIosDestructor((std.me*)value);
     }
 
     internal static unsafe void AddBunchRecodrsIfItemCountLimitReached(List<Aspose.Email.MailMessage> strListMessagesRead, CCommonAsposeManager pCCommonAsposeManager, string strFolderUrl, List<Item> strListMessagesReadEWS, List<Item> strListMessagesUnreadEWS, x* strListProcessed, ulong* ullTotalSize_strListMessagesRead, List<Aspose.Email.MailMessage> strListMessagesUnread, ulong* ullTotalSize_strListMessagesUnread)
@@ -1011,12 +1011,12 @@ internal partial class Module1
 
     internal static unsafe void RegisterStaticCleanup4()
     {
-        _atexit_m(&cuf);
+        _atexit_m(&StaticCleanup4);
     }
 
     internal static unsafe AFX_MSGMAP* ProgressDlgGetMessageMap(CBCGPProgressDlgEx* p)
     {
-        return cuj();
+        return ProgressDlgGetThisMessageMap();
     }
 
     internal static unsafe int ProgressDlgOnUpdatePosition(CBCGPProgressDlgEx* p, uint wParam, int lParam)
@@ -1028,13 +1028,13 @@ internal partial class Module1
     internal static unsafe int ProgressDlgOnInitDialog(CBCGPProgressDlgEx* p)
     {
         BCGPProgressDlgOnInitDialog((CBCGPProgressDlg*)p);
-        bvc = *(int*)((nint)p + 32);
+        ProgressDlgWindow = *(int*)((nint)p + 32);
         return 1;
     }
 
     internal static unsafe void ProgressDlgOnDestroy(CBCGPProgressDlgEx* p)
     {
-        bvc = 0;
+        ProgressDlgWindow = 0;
         WndBaseHandler((CWnd*)p);
     }
 

@@ -62,7 +62,7 @@ internal class ST_BULK_ITEM
 internal partial class Module1
 {
     // The progress dialog's window handle while it is open.
-    internal static int bvc;
+    internal static int ProgressDlgWindow;
 
     private static readonly int[] messageMaps = new int[17];
 
@@ -81,109 +81,109 @@ internal partial class Module1
     }
 
     // CDlgGroupToMemberMapping's message map.
-    internal static unsafe AFX_MSGMAP* bxj()
+    internal static unsafe AFX_MSGMAP* GroupToMemberMappingGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[0], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgLicenseConsumedDetail's message map.
-    internal static unsafe AFX_MSGMAP* byb()
+    internal static unsafe AFX_MSGMAP* LicenseConsumedDetailGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[1], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlg365Filters's message map.
-    internal static unsafe AFX_MSGMAP* cao()
+    internal static unsafe AFX_MSGMAP* Filters365GetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[2], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgAbout365's message map.
-    internal static unsafe AFX_MSGMAP* cdz()
+    internal static unsafe AFX_MSGMAP* About365GetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[3], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgMailBoxSelection's message map.
-    internal static unsafe AFX_MSGMAP* cfi()
+    internal static unsafe AFX_MSGMAP* MailBoxSelectionGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[4], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgMfaOrLagasyAuth's message map.
-    internal static unsafe AFX_MSGMAP* cgk()
+    internal static unsafe AFX_MSGMAP* MfaOrLegacyAuthGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[5], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgNewRegistrationURL's message map.
-    internal static unsafe AFX_MSGMAP* cgu()
+    internal static unsafe AFX_MSGMAP* NewRegistrationUrlGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[6], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgPleaseWaitDlg's message map.
-    internal static unsafe AFX_MSGMAP* chi()
+    internal static unsafe AFX_MSGMAP* PleaseWaitGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[7], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgPstTo365Migration's message map.
-    internal static unsafe AFX_MSGMAP* cid()
+    internal static unsafe AFX_MSGMAP* PstTo365MigrationGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[8], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgPstTo365WelcomeScreen's message map.
-    internal static unsafe AFX_MSGMAP* cli()
+    internal static unsafe AFX_MSGMAP* WelcomeScreenGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[9], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgRecoveryProgress's message map.
-    internal static unsafe AFX_MSGMAP* cmc()
+    internal static unsafe AFX_MSGMAP* RecoveryProgressGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[10], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgSaveAs's message map.
-    internal static unsafe AFX_MSGMAP* cnd()
+    internal static unsafe AFX_MSGMAP* SaveAsGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[11], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgShowGroupOptions's message map.
-    internal static unsafe AFX_MSGMAP* cnx()
+    internal static unsafe AFX_MSGMAP* ShowGroupOptionsGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[12], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CDlgSourceTargetMapping's message map.
-    internal static unsafe AFX_MSGMAP* coo()
+    internal static unsafe AFX_MSGMAP* SourceTargetMappingGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[13], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CKernelForPstPasswordApp's message map.
-    internal static unsafe AFX_MSGMAP* cpi()
+    internal static unsafe AFX_MSGMAP* AppGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[14], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CNewRegistrationOnline's message map.
-    internal static unsafe AFX_MSGMAP* crt()
+    internal static unsafe AFX_MSGMAP* RegistrationGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[15], (uint)sizeof(AFX_MSGMAP));
     }
 
     // CBCGPProgressDlgEx's message map.
-    internal static unsafe AFX_MSGMAP* cuj()
+    internal static unsafe AFX_MSGMAP* ProgressDlgGetThisMessageMap()
     {
         return (AFX_MSGMAP*)Record(ref messageMaps[16], (uint)sizeof(AFX_MSGMAP));
     }
 
     // The first tree's destructor: erases it from the root, then frees the head node.
-    internal static unsafe void cjw(std.iu* p, std.iy* _Al)
+    internal static unsafe void TidyFirstTree(std.iu* p, std.iy* _Al)
     {
         std.iv* head = (std.iv*)*(int*)p;
         EraseFirstTree(p, _Al, (std.iv*)*(int*)((nint)head + 4));
@@ -193,7 +193,7 @@ internal partial class Module1
     }
 
     // The second tree's destructor.
-    internal static unsafe void cqg(std.ks* p, std.ku* _Al)
+    internal static unsafe void TidySecondTree(std.ks* p, std.ku* _Al)
     {
         std.kr* head = (std.kr*)*(int*)p;
         EraseSecondTree(p, _Al, (std.kr*)*(int*)((nint)head + 4));

@@ -16,7 +16,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* GroupToMemberMappingGetMessageMap(CDlgGroupToMemberMapping* p)
 	{
-		return bxj();
+		return GroupToMemberMappingGetThisMessageMap();
 	}
 
 	internal static unsafe void EnableControlWindow(CWnd* p)
@@ -65,7 +65,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* LicenseConsumedDetailGetMessageMap(CDlgLicenseConsumedDetail* p)
 	{
-		return byb();
+		return LicenseConsumedDetailGetThisMessageMap();
 	}
 
 	internal static unsafe uint WideStringMaxSize(std.eg* p)
@@ -81,7 +81,7 @@ internal partial class Module1
 		uint total = _Bytes + 35u;
 		if (total <= _Bytes)
 		{
-			byq();
+			_Xlength_error();
 		}
 		uint block = (uint)@new(total);
 		if (block != 0u)
@@ -102,7 +102,7 @@ internal partial class Module1
 		// Counts above 0x7FFFFFFF are refused because _Count * 2 would overflow.
 		if (_Count > 2147483647u)
 		{
-			byq();
+			_Xlength_error();
 		}
 		uint size = _Count * 2u;
 		void* result;
@@ -229,7 +229,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* Filters365GetMessageMap(CDlg365Filters* p)
 	{
-		return cao();
+		return Filters365GetThisMessageMap();
 	}
 
 	internal static unsafe void ProgressDlgExOnClose(CBCGPProgressDlgEx* p)
@@ -365,7 +365,7 @@ internal partial class Module1
 		// still fits in a uint.
 		if (_Count > 178956970u)
 		{
-			byq();
+			_Xlength_error();
 		}
 		uint size = _Count * 24u;
 		void* result;
@@ -675,7 +675,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* About365GetMessageMap(CDlgAbout365* p)
 	{
-		return cdz();
+		return About365GetThisMessageMap();
 	}
 
 	internal static unsafe void About365Default(CDlgAbout365* p)
@@ -730,7 +730,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* MailBoxSelectionGetMessageMap(CDlgMailBoxSelection* p)
 	{
-		return cfi();
+		return MailBoxSelectionGetThisMessageMap();
 	}
 
 	internal static unsafe int MailBoxSelectionOnMessage(CDlgMailBoxSelection* p, uint wp, int lParam)
@@ -829,7 +829,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* MfaOrLegacyAuthGetMessageMap(CDlgMfaOrLagasyAuth* p)
 	{
-		return cgk();
+		return MfaOrLegacyAuthGetThisMessageMap();
 	}
 
 	internal static unsafe int MfaOrLegacyAuthOnInitDialog(CDlgMfaOrLagasyAuth* p)
@@ -863,7 +863,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* NewRegistrationUrlGetMessageMap(CDlgNewRegistrationURL* p)
 	{
-		return cgu();
+		return NewRegistrationUrlGetThisMessageMap();
 	}
 
 	internal static unsafe int NewRegistrationUrlPreTranslateMessage(CDlgNewRegistrationURL* p, tagMSG* pMsg)
@@ -888,7 +888,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* PleaseWaitGetMessageMap(CDlgPleaseWaitDlg* p)
 	{
-		return chi();
+		return PleaseWaitGetThisMessageMap();
 	}
 
 	internal static unsafe int PleaseWaitOnInitDialog(CDlgPleaseWaitDlg* p)
@@ -1005,7 +1005,7 @@ internal partial class Module1
 
 	internal static unsafe AFX_MSGMAP* PstTo365MigrationGetMessageMap(CDlgPstTo365Migration* p)
 	{
-		return cid();
+		return PstTo365MigrationGetThisMessageMap();
 	}
 
 	internal static unsafe void GridItemExComboDestructor(CBCGPGridItemExCombo* p)
@@ -1015,7 +1015,7 @@ internal partial class Module1
 
 	internal static unsafe void MemberMappingAllocatorDestructor(std.z* p)
 	{
-		cjw((std.iu*)p, (std.iy*)p);
+		TidyFirstTree((std.iu*)p, (std.iy*)p);
 	}
 
 	internal static unsafe void PstTo365MigrationRunHandler(CDlgPstTo365Migration* p)
@@ -1056,7 +1056,7 @@ internal partial class Module1
 
 	internal static unsafe void PointerAllocatorDestructor(std.iq* p)
 	{
-		cjw((std.iu*)p, (std.iy*)p);
+		TidyFirstTree((std.iu*)p, (std.iy*)p);
 	}
 
 	internal static unsafe void PointerAllocatorInitMaxSize(std.iq* p)

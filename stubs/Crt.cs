@@ -146,7 +146,7 @@ internal partial class Module1
     }
 
     // std::_Xlength_error
-    internal static void byq()
+    internal static void _Xlength_error()
     {
         throw new std.length_error();
     }
@@ -179,7 +179,7 @@ internal partial class Module1
     }
 
     // ios_base::setf(flags, mask)
-    internal static unsafe int dis(std.ios_base* p, int flags, int mask)
+    internal static unsafe int IosBaseSetf(std.ios_base* p, int flags, int mask)
     {
         int old = *(int*)((nint)p + 16);
         *(int*)((nint)p + 16) = (old & ~mask) | (flags & mask);
@@ -187,11 +187,11 @@ internal partial class Module1
     }
 
     // basic_ostream and basic_ios destructors
-    internal static unsafe void cuz(std.lv* p)
+    internal static unsafe void BasicOstreamDestructor(std.lv* p)
     {
     }
 
-    internal static unsafe void dix(std.me* p)
+    internal static unsafe void BasicIosDestructor(std.me* p)
     {
     }
 }

@@ -19,19 +19,19 @@ internal partial class Module1
     {
     }
 
-    internal static void csg()
+    internal static void StaticCleanup1()
     {
     }
 
-    internal static void ctd()
+    internal static void StaticCleanup2()
     {
     }
 
-    internal static void ctf()
+    internal static void StaticCleanup3()
     {
     }
 
-    internal static void cuf()
+    internal static void StaticCleanup4()
     {
     }
 }

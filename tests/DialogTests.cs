@@ -120,11 +120,11 @@ public unsafe class DialogTests
 		Equal(10, W(d, 1035).Position);
 		var p = Native.Dialog<CBCGPProgressDlgEx>();
 		ProgressDlgOnInitDialog(p);
-		Equal(W(p).Handle, bvc);
+		Equal(W(p).Handle, ProgressDlgWindow);
 		ProgressDlgOnUpdatePosition(p, 42, 0);
 		Equal(42, W(p).Position);
 		ProgressDlgOnDestroy(p);
-		Equal(0, bvc);
+		Equal(0, ProgressDlgWindow);
 		Equal(2, End(p, &ProgressDlgExOnClose));
 	}
 
