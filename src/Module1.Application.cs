@@ -69,7 +69,7 @@ internal partial class Module1
     internal static unsafe void FreeFirstTreeNode(std.iy* _Al, std.iv* _Ptr)
     {
         std.io* value = (std.io*)((nint)_Ptr + 16);
-        CStringDestructor((ATL.w*)value);
+        CStringDestructor((ATL.CStringW*)value);
         delete((void*)_Ptr, 24u);
     }
 
@@ -117,14 +117,14 @@ internal partial class Module1
 
     internal static unsafe void DestroyFirstTreeValue(std.io* p)
     {
-        CStringDestructor((ATL.w*)p);
+        CStringDestructor((ATL.CStringW*)p);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsFirstTreeKeyNotLess(std.iq* p, std.iv* _Bound, ATL.w* _Keyval)
+    internal static unsafe bool IsFirstTreeKeyNotLess(std.iq* p, std.iv* _Bound, ATL.CStringW* _Keyval)
     {
         return *((sbyte*)((nint)_Bound + 13)) == 0
-               && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
+               && CStringCompare(_Keyval, CStringGetString((ATL.CSimpleStringT*)((nint)_Bound + 16))) >= 0;
     }
 
     internal static unsafe void SerializeGridItemPointers(CArchive* ar, CBCGPGridItem** pElements, int nCount)
@@ -365,7 +365,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyListItemUpdationInfo(ListItemUpdationInfo* p)
     {
-        CStringDestructor((ATL.w*)((nint)p + 8));
+        CStringDestructor((ATL.CStringW*)((nint)p + 8));
     }
 
     internal static unsafe int RecoveryProgressPreTranslateMessage(CDlgRecoveryProgress* p, tagMSG* pMsg)
@@ -385,7 +385,7 @@ internal partial class Module1
         cmr(p, (CListCtrl*)((nint)p + 4584), 1, 44);
     }
 
-    internal static unsafe int ScrollBarWrapperFilterMessage(jn* p, uint message, uint wParam, int lParam)
+    internal static unsafe int ScrollBarWrapperFilterMessage(ScrollBarWrapper* p, uint message, uint wParam, int lParam)
     {
         if (message == 4151)
         {
@@ -600,7 +600,7 @@ internal partial class Module1
 
     internal static unsafe void DestroySecondTreeValue(std.kn* p)
     {
-        CStringDestructor((ATL.w*)p);
+        CStringDestructor((ATL.CStringW*)p);
     }
 
     internal static unsafe std.km* ConstructSecondTree(std.km* p)
@@ -673,10 +673,10 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool IsSecondTreeKeyNotLess(std.kq* p, std.kr* _Bound, ATL.w* _Keyval)
+    internal static unsafe bool IsSecondTreeKeyNotLess(std.kq* p, std.kr* _Bound, ATL.CStringW* _Keyval)
     {
         return *((sbyte*)((nint)_Bound + 13)) == 0
-               && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
+               && CStringCompare(_Keyval, CStringGetString((ATL.CSimpleStringT*)((nint)_Bound + 16))) >= 0;
     }
 
     internal static unsafe void EraseSecondTree(std.ks* p, std.ku* _Al, std.kr* _Rootnode)
@@ -697,7 +697,7 @@ internal partial class Module1
     internal static unsafe void FreeSecondTreeNode(std.ku* _Al, std.kr* _Ptr)
     {
         std.kn* value = (std.kn*)((nint)_Ptr + 16);
-        CStringDestructor((ATL.w*)value);
+        CStringDestructor((ATL.CStringW*)value);
         delete((void*)_Ptr, 24u);
     }
 
@@ -844,7 +844,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreStringsDifferent(char* psz1, ATL.w* str2)
+    internal static unsafe bool AreStringsDifferent(char* psz1, ATL.CStringW* str2)
     {
         int different;
         if (CStringCompare(str2, psz1) == 0)
@@ -946,7 +946,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void FormatedStringForFolderAndFileName(ATL.w* strData)
+    internal static unsafe void FormatedStringForFolderAndFileName(ATL.CStringW* strData)
     {
         CStringRemove(strData, '\r');
         CStringRemove(strData, '\t');
@@ -1039,14 +1039,14 @@ internal partial class Module1
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe ST_BULK_ITEM GetBulkItem(lw* p)
+    internal static unsafe ST_BULK_ITEM GetBulkItem(gcroot_ST_BULK_ITEM* p)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)p));
         return (ST_BULK_ITEM)handle.Target;
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe ST_BULK_ITEM ToBulkItem(lw* p)
+    internal static unsafe ST_BULK_ITEM ToBulkItem(gcroot_ST_BULK_ITEM* p)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)p));
         return (ST_BULK_ITEM)handle.Target;
@@ -1054,7 +1054,7 @@ internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeBulkItemHandle(lw* p)
+    internal static unsafe void FreeBulkItemHandle(gcroot_ST_BULK_ITEM* p)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)p));
         handle.Free();

@@ -47,14 +47,14 @@ using Microsoft.Exchange.WebServices.Data;
 [StructLayout(LayoutKind.Sequential, Size = 12)] [NativeCppClass] internal struct ST_IMAP_INFO { }
 // A CString at +8.
 [StructLayout(LayoutKind.Sequential, Size = 12)] [NativeCppClass] internal struct ListItemUpdationInfo { }
-// Gcroot<CCommonAsposeManager>: a GCHandle's value.
-[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct gs { }
-// Gcroot<ST_BULK_ITEM>.
-[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct lw { }
+// gcroot<CCommonAsposeManager^>: a GCHandle's value.
+[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct gcroot_CCommonAsposeManager { }
+// gcroot<ST_BULK_ITEM^>.
+[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct gcroot_ST_BULK_ITEM { }
 // The scroll-bar wrapper, 128 bytes into its owner window.
-[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct jn { }
+[StructLayout(LayoutKind.Sequential, Size = 4)] [NativeCppClass] internal struct ScrollBarWrapper { }
 
-// Only its type is used: a GCHandle of lw keeps one alive.
+// Only its type is used: a GCHandle of gcroot_ST_BULK_ITEM keeps one alive.
 internal class ST_BULK_ITEM
 {
 }

@@ -68,7 +68,7 @@ internal partial class Module1
 		return LicenseConsumedDetailGetThisMessageMap();
 	}
 
-	internal static unsafe uint WideStringMaxSize(std.eg* p)
+	internal static unsafe uint WideStringMaxSize(std.wstring* p)
 	{
 		// 2147483646 is the largest character count reported for this string type.
 		return 2147483646u;
@@ -131,7 +131,7 @@ internal partial class Module1
 	{
 	}
 
-	internal static unsafe char* WideStringBuffer(std.eg* p)
+	internal static unsafe char* WideStringBuffer(std.wstring* p)
 	{
 		char* result = (char*)p;
 		// A capacity of 8 or more at +20 means the characters live on the heap at the pointer
@@ -149,7 +149,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool StringNotEquals(ATL.w* str1, char* psz2)
+	internal static unsafe bool StringNotEquals(ATL.CStringW* str1, char* psz2)
 	{
 		return CStringCompare(str1, psz2) != 0;
 	}
@@ -352,11 +352,11 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool KeyNotLessThanNode(std.gd* p, std.ge* _Bound, ATL.w* _Keyval)
+	internal static unsafe bool KeyNotLessThanNode(std.gd* p, std.ge* _Bound, ATL.CStringW* _Keyval)
 	{
 		// A node whose byte at +13 is set never qualifies; other nodes qualify when the key
 		// compares greater than or equal to the node's key at +16.
-		return *(sbyte*)((nint)_Bound + 13) == 0 && CStringCompare(_Keyval, CStringGetString((ATL.dj*)((nint)_Bound + 16))) >= 0;
+		return *(sbyte*)((nint)_Bound + 13) == 0 && CStringCompare(_Keyval, CStringGetString((ATL.CSimpleStringT*)((nint)_Bound + 16))) >= 0;
 	}
 
 	internal static unsafe std.ge* AllocateMappingPairs(std.gl* p, uint _Count)
@@ -407,7 +407,7 @@ internal partial class Module1
 	{
 		// The node's key string is destroyed, then the node is pushed onto the free list at +16
 		// and the count at +12 drops by one.
-		CStringDestructor((ATL.w*)((nint)A_0 + 8));
+		CStringDestructor((ATL.CStringW*)((nint)A_0 + 8));
 		*(int*)A_0 = *(int*)((nint)p + 16);
 		*(int*)((nint)p + 16) = (int)A_0;
 		*(int*)((nint)p + 12) = *(int*)((nint)p + 12) + -1;
@@ -420,7 +420,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal static unsafe CCommonAsposeManager GetAsposeManager(gs* p)
+	internal static unsafe CCommonAsposeManager GetAsposeManager(gcroot_CCommonAsposeManager* p)
 	{
 		// The native field holds a GCHandle as an int, and Target gives back the managed manager
 		// object it keeps alive.
@@ -431,7 +431,7 @@ internal partial class Module1
 
 	[SecurityCritical]
 	[DebuggerStepThrough]
-	internal static unsafe void FreeAsposeManagerHandle(gs* p)
+	internal static unsafe void FreeAsposeManagerHandle(gcroot_CCommonAsposeManager* p)
 	{
 		IntPtr handle = new IntPtr(*(int*)p);
 		GCHandle gcHandle = (GCHandle)handle;
@@ -442,7 +442,7 @@ internal partial class Module1
 	}
 
 	[SecuritySafeCritical]
-	internal static unsafe CCommonAsposeManager GetAsposeManagerFromHandle(gs* p)
+	internal static unsafe CCommonAsposeManager GetAsposeManagerFromHandle(gcroot_CCommonAsposeManager* p)
 	{
 		IntPtr handle = new IntPtr(*(int*)p);
 		GCHandle gcHandle = (GCHandle)handle;
@@ -588,18 +588,18 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool StringEquals(ATL.w* str1, ATL.w* str2)
+	internal static unsafe bool StringEquals(ATL.CStringW* str1, ATL.CStringW* str2)
 	{
-		return CStringCompare(str1, CStringGetString((ATL.dj*)str2)) == 0;
+		return CStringCompare(str1, CStringGetString((ATL.CSimpleStringT*)str2)) == 0;
 	}
 
-	internal static unsafe ATL.w* StringMapGetNextKey(x* p, __POSITION** rPosition)
+	internal static unsafe ATL.CStringW* StringMapGetNextKey(x* p, __POSITION** rPosition)
 	{
 		// The position advances to the next node, and the key is returned from 8 bytes into the
 		// current node.
 		x.CNode* node = (x.CNode*)(*(int*)rPosition);
 		*(int*)rPosition = *(int*)node;
-		return (ATL.w*)((nint)node + 8);
+		return (ATL.CStringW*)((nint)node + 8);
 	}
 
 	internal static unsafe __POSITION* StringMapGetStartPosition(x* p)
@@ -635,7 +635,7 @@ internal partial class Module1
 			{
 				// Each key string is destroyed before moving on, because the nodes' memory is
 				// freed in bulk through the block chain afterwards.
-				CStringDestructor((ATL.w*)((nint)node + 8));
+				CStringDestructor((ATL.CStringW*)((nint)node + 8));
 				node = (x.CNode*)(*(int*)node);
 			}
 			while (node != null);
@@ -703,7 +703,7 @@ internal partial class Module1
 
 	internal static unsafe void ImapInfoDestructor(ST_IMAP_INFO* p)
 	{
-		CStringDestructor((ATL.w*)((nint)p + 8));
+		CStringDestructor((ATL.CStringW*)((nint)p + 8));
 	}
 
 	internal static unsafe void GridCtrlFilter1Destructor(CBCGPGridCtrlFilter1* p)
@@ -807,7 +807,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe int CompareStringElements(ATL.w* pElement1, ATL.w* pElement2)
+	internal static unsafe int CompareStringElements(ATL.CStringW* pElement1, ATL.CStringW* pElement2)
 	{
 		if (pElement1 == null || pElement2 == null)
 		{
@@ -815,7 +815,7 @@ internal partial class Module1
 		}
 		// This returns 1 for equal strings and 0 otherwise; it is an equality test, not an
 		// ordering.
-		return (byte)(CStringCompare(pElement1, CStringGetString((ATL.dj*)pElement2)) == 0 ? 1 : 0);
+		return (byte)(CStringCompare(pElement1, CStringGetString((ATL.CSimpleStringT*)pElement2)) == 0 ? 1 : 0);
 	}
 
 	internal static unsafe CRuntimeClass* GetMfaOrLegacyAuthRuntimeClass()

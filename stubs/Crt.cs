@@ -14,7 +14,7 @@ namespace std
     // std::ios_base: format flags (_Fmtfl) at +16.
     [StructLayout(LayoutKind.Sequential, Size = 40)] internal struct ios_base { }
     // std::wstring: 16-byte buffer or pointer at +0, length +16, capacity +20.
-    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct eg { }
+    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct wstring { }
     internal struct ei { }
     internal struct ej { internal struct _Bxty { } }
     internal struct ek { }

@@ -7,9 +7,9 @@ using System.Runtime.InteropServices;
 namespace ATL
 {
     // CStringW: the address of a null-terminated UTF-16 buffer in the arena.
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct w { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CStringW { }
     // CSimpleStringT, the base of CStringW.
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct dj { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CSimpleStringT { }
     // A conversion buffer: m_psz +0, inline buffer +4.
     [StructLayout(LayoutKind.Sequential, Size = 260)] internal struct lx { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CComBSTR { }
@@ -353,57 +353,57 @@ internal partial class Module1
     }
 
     // CStringW::CStringW(const wchar_t*)
-    internal static unsafe ATL.w* CStringConstruct(ATL.w* p, char* psz)
+    internal static unsafe ATL.CStringW* CStringConstruct(ATL.CStringW* p, char* psz)
     {
         *(int*)p = (int)NewChars(new string(psz));
         return p;
     }
 
     // CStringW::Compare: ordinal.
-    internal static unsafe int CStringCompare(ATL.w* p, char* psz)
+    internal static unsafe int CStringCompare(ATL.CStringW* p, char* psz)
     {
-        return Math.Sign(string.CompareOrdinal(new string(CStringGetString((ATL.dj*)p)), new string(psz)));
+        return Math.Sign(string.CompareOrdinal(new string(CStringGetString((ATL.CSimpleStringT*)p)), new string(psz)));
     }
 
     // CSimpleStringT::GetString
-    internal static unsafe char* CStringGetString(ATL.dj* p)
+    internal static unsafe char* CStringGetString(ATL.CSimpleStringT* p)
     {
         return (char*)*(int*)p;
     }
 
     // CStringW::~CStringW
-    internal static unsafe void CStringDestructor(ATL.w* p)
+    internal static unsafe void CStringDestructor(ATL.CStringW* p)
     {
         delete((void*)*(int*)p);
         *(int*)p = 0;
     }
 
-    private static unsafe void Assign(ATL.w* p, string s)
+    private static unsafe void Assign(ATL.CStringW* p, string s)
     {
         delete((void*)*(int*)p);
         *(int*)p = (int)NewChars(s);
     }
 
     // CStringW::Remove
-    internal static unsafe int CStringRemove(ATL.w* p, char chRemove)
+    internal static unsafe int CStringRemove(ATL.CStringW* p, char chRemove)
     {
-        string s = new string(CStringGetString((ATL.dj*)p));
+        string s = new string(CStringGetString((ATL.CSimpleStringT*)p));
         string kept = s.Replace(chRemove.ToString(), "");
         Assign(p, kept);
         return s.Length - kept.Length;
     }
 
     // CStringW::TrimRight
-    internal static unsafe ATL.w* CStringTrimRight(ATL.w* p)
+    internal static unsafe ATL.CStringW* CStringTrimRight(ATL.CStringW* p)
     {
-        Assign(p, new string(CStringGetString((ATL.dj*)p)).TrimEnd());
+        Assign(p, new string(CStringGetString((ATL.CSimpleStringT*)p)).TrimEnd());
         return p;
     }
 
     // CStringW::TrimLeft
-    internal static unsafe ATL.w* CStringTrimLeft(ATL.w* p)
+    internal static unsafe ATL.CStringW* CStringTrimLeft(ATL.CStringW* p)
     {
-        Assign(p, new string(CStringGetString((ATL.dj*)p)).TrimStart());
+        Assign(p, new string(CStringGetString((ATL.CSimpleStringT*)p)).TrimStart());
         return p;
     }
 

@@ -202,6 +202,6 @@ public unsafe class DialogTests
 		CreateDialogWindow((CWnd*)l);
 		Equal([0, 1, 1], new[] { (0, "a"), (1, "b"), (1, "c") }.Select(r => InsertListItem(l, r.Item1, NewChars(r.Item2))));
 		Equal(["a", "c", "b"], W(l).Items);
-		Equal(0, ScrollBarWrapperFilterMessage(Native.New<jn>(), 4151, 0, 0));
+		Equal(0, ScrollBarWrapperFilterMessage(Native.New<ScrollBarWrapper>(), 4151, 0, 0));
 	}
 }

@@ -69,8 +69,8 @@ public unsafe class MailTests
 	{
 		var manager = new CCommonAsposeManager();
 		var item = new ST_BULK_ITEM();
-		gs* g = Native.New<gs>();
-		lw* l = Native.New<lw>();
+		gcroot_CCommonAsposeManager* g = Native.New<gcroot_CCommonAsposeManager>();
+		gcroot_ST_BULK_ITEM* l = Native.New<gcroot_ST_BULK_ITEM>();
 		*(int*)g = (int)GCHandle.ToIntPtr(GCHandle.Alloc(manager));
 		*(int*)l = (int)GCHandle.ToIntPtr(GCHandle.Alloc(item));
 		Assert.Same(manager, Module1.GetAsposeManager(g));

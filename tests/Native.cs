@@ -6,9 +6,9 @@ internal static unsafe class Native
 		return (T*)Module1.@new((uint)sizeof(T));
 	}
 
-	internal static ATL.w* Str(string s)
+	internal static ATL.CStringW* Str(string s)
 	{
-		ATL.w* p = New<ATL.w>();
+		ATL.CStringW* p = New<ATL.CStringW>();
 		fixed (char* chars = s)
 		{
 			Module1.CStringConstruct(p, chars);
@@ -18,7 +18,7 @@ internal static unsafe class Native
 
 	internal static string Text(void* cstring)
 	{
-		return new string(Module1.CStringGetString((ATL.dj*)cstring));
+		return new string(Module1.CStringGetString((ATL.CSimpleStringT*)cstring));
 	}
 
 	// A dialog object with its window, as CDialog::Create leaves it.

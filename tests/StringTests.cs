@@ -6,7 +6,7 @@ public unsafe class StringTests
 	[Fact]
 	public void StringComparisonsFollowCompare()
 	{
-		ATL.w* abc = Native.Str("abc"), same = Native.Str("abc"), abd = Native.Str("abd");
+		ATL.CStringW* abc = Native.Str("abc"), same = Native.Str("abc"), abd = Native.Str("abd");
 		fixed (char* chars = "abc")
 		{
 			Assert.Equal(new[] { true, false, false, true, false, true }, new[]
@@ -28,7 +28,7 @@ public unsafe class StringTests
 		foreach (var (key, nil, expected) in new[] { ("a", 0, false), ("m", 0, true), ("z", 0, true), ("z", 1, false) })
 		{
 			node[13] = (byte)nil;
-			ATL.w* keyval = Native.Str(key);
+			ATL.CStringW* keyval = Native.Str(key);
 			Assert.Equal(expected, Module1.KeyNotLessThanNode(null, (std.ge*)node, keyval));
 			Assert.Equal(expected, Module1.IsFirstTreeKeyNotLess(null, (std.iv*)node, keyval));
 			Assert.Equal(expected, Module1.IsSecondTreeKeyNotLess(null, (std.kr*)node, keyval));
@@ -38,7 +38,7 @@ public unsafe class StringTests
 	[Fact]
 	public void FolderAndFileNamesLoseForbiddenAndControlCharacters()
 	{
-		ATL.w* name = Native.Str("  Re: \"Q1\" <x>|y?*/\\\r\n\ta\u0001\u001F  ");
+		ATL.CStringW* name = Native.Str("  Re: \"Q1\" <x>|y?*/\\\r\n\ta\u0001\u001F  ");
 		Module1.FormatedStringForFolderAndFileName(name);
 		Assert.Equal("Re Q1 xya", Native.Text(name));
 	}
@@ -46,7 +46,7 @@ public unsafe class StringTests
 	[Fact]
 	public void WideStringBufferIsInlineBelowCapacity8()
 	{
-		std.eg* s = Native.New<std.eg>();
+		std.wstring* s = Native.New<std.wstring>();
 		*(int*)s = 0x1234;
 		*(int*)((nint)s + 20) = 7;
 		Assert.True(Module1.WideStringBuffer(s) == (char*)s);
