@@ -18,7 +18,7 @@ internal static unsafe class Program
         Module1.Filters365OnCheckBox1033(f);
         Click(f, 1060, 1);
         Module1.Filters365OnCheckBox1060(f);
-        Module1.Filters365Default(f);
+        Module1.Filters365OnOK(f);
         Print("Filters365", f, $"{On(f, 1013, 1014)} {On(f, 1016, 1017, 1018, 1019, 1020, 1021)} {On(f, 1034)} {On(f, 1060)}");
 
         int[] six = { 1001, 1004, 1005, 1006, 1011, 1030 };
@@ -78,8 +78,8 @@ internal static unsafe class Program
         Print("ProgressDlg", p, text + $"update 40: position {Win(p).Position}; close, destroy: handle {Module1.ProgressDlgWindow}");
 
         var about = Dialog<CDlgAbout365>(&Module1.About365DoDataExchange);
-        Module1.About365Default(about);
-        Print("About365", about, "Default");
+        Module1.About365OnCancel(about);
+        Print("About365", about, "Cancel");
 
         var r = Dialog<CNewRegistrationOnline>(&Module1.RegistrationDoDataExchange);
         text = Keys(r, &Module1.RegistrationPreTranslateMessage);

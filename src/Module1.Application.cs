@@ -525,13 +525,13 @@ internal partial class Module1
 
     internal static unsafe void DestroyAppLists(CKernelForPstPasswordApp* p)
     {
-        StringMapRemoveAll((x*)((nint)p + 1040));
+        StringListRemoveAll((x*)((nint)p + 1040));
         IntStringMapRemoveAll((y*)((nint)p + 1068));
-        StringMapRemoveAll((x*)((nint)p + 1096));
+        StringListRemoveAll((x*)((nint)p + 1096));
         IntStringMapRemoveAll((y*)((nint)p + 1124));
     }
 
-    internal static unsafe void AdjustReportCtrlRowHeight(CBCGPReportCtrlEX1* p)
+    internal static unsafe void ReportCtrlEx1ScaleMetrics(CBCGPReportCtrlEX1* p)
     {
         BCGPGridCtrlScaleMetrics((CBCGPGridCtrl*)p);
         if (*(int*)((nint)p + 4028) != 0)
@@ -546,12 +546,12 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe CRuntimeClass* GetReportCtrlRuntimeClass()
+    internal static unsafe CRuntimeClass* GetReportCtrlEx1RuntimeClass()
     {
         return GetThisClass();
     }
 
-    internal static unsafe void DestroyReportCtrl(CBCGPReportCtrlEX1* p)
+    internal static unsafe void ReportCtrlEx1Destructor(CBCGPReportCtrlEX1* p)
     {
         BCGPGridCtrlDestructor((CBCGPGridCtrl*)p);
     }
@@ -568,7 +568,7 @@ internal partial class Module1
         return SourceTargetMappingGetThisMessageMap();
     }
 
-    internal static unsafe void DestroyGridItemExCombo(CBCGPGridItemExCombo1* p)
+    internal static unsafe void GridItemExCombo1Destructor(CBCGPGridItemExCombo1* p)
     {
         BCGPGridItemDestructor((CBCGPGridItem*)p);
     }
@@ -983,14 +983,14 @@ internal partial class Module1
         if (strListMessagesRead.Count > 20)
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesRead, bRead: true, strListMessagesReadEWS, strListMessagesUnreadEWS);
-            StringMapRemoveAll(strListProcessed);
+            StringListRemoveAll(strListProcessed);
             *(long*)ullTotalSize_strListMessagesRead = 0L;
         }
 
         if (strListMessagesUnread.Count > 20)
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesUnread, bRead: false, strListMessagesReadEWS, strListMessagesUnreadEWS);
-            StringMapRemoveAll(strListProcessed);
+            StringListRemoveAll(strListProcessed);
             *(long*)ullTotalSize_strListMessagesUnread = 0L;
         }
     }

@@ -291,7 +291,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void Filters365Default(CDlg365Filters* p)
+	internal static unsafe void Filters365OnOK(CDlg365Filters* p)
 	{
 		DialogOnOK((CDialog*)p);
 	}
@@ -398,14 +398,14 @@ internal partial class Module1
 		FreeMappingPairBuffer((std.gm*)p);
 	}
 
-	internal static unsafe int StringMapGetCount(x* p)
+	internal static unsafe int StringListGetCount(x* p)
 	{
 		return *(int*)((nint)p + 12);
 	}
 
-	internal static unsafe void StringMapFreeNode(x* p, x.CNode* A_0)
+	internal static unsafe void StringListFreeNode(x* p, x.CNode* A_0)
 	{
-		// The node's key string is destroyed, then the node is pushed onto the free list at +16
+		// The node's string is destroyed, then the node is pushed onto the free list at +16
 		// and the count at +12 drops by one.
 		CStringDestructor((ATL.CStringW*)((nint)A_0 + 8));
 		*(int*)A_0 = *(int*)((nint)p + 16);
@@ -415,7 +415,7 @@ internal partial class Module1
 		// free nodes around.
 		if (*(int*)((nint)p + 12) == 0)
 		{
-			StringMapRemoveAll(p);
+			StringListRemoveAll(p);
 		}
 	}
 
@@ -519,7 +519,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void IntShortMapRemoveAll(fl* p)
+	internal static unsafe void GridRowListRemoveAll(fl* p)
 	{
 		fl.CNode* node = (fl.CNode*)(*(int*)((nint)p + 4));
 		if (node != null)
@@ -593,16 +593,16 @@ internal partial class Module1
 		return CStringCompare(str1, CStringGetString((ATL.CSimpleStringT*)str2)) == 0;
 	}
 
-	internal static unsafe ATL.CStringW* StringMapGetNextKey(x* p, __POSITION** rPosition)
+	internal static unsafe ATL.CStringW* StringListGetNext(x* p, __POSITION** rPosition)
 	{
-		// The position advances to the next node, and the key is returned from 8 bytes into the
+		// The position advances to the next node, and the string is returned from 8 bytes into the
 		// current node.
 		x.CNode* node = (x.CNode*)(*(int*)rPosition);
 		*(int*)rPosition = *(int*)node;
 		return (ATL.CStringW*)((nint)node + 8);
 	}
 
-	internal static unsafe __POSITION* StringMapGetStartPosition(x* p)
+	internal static unsafe __POSITION* StringListGetHeadPosition(x* p)
 	{
 		return (__POSITION*)(*(int*)((nint)p + 4));
 	}
@@ -626,14 +626,14 @@ internal partial class Module1
 		*(int*)((nint)p + 20) = 0;
 	}
 
-	internal static unsafe void StringMapRemoveAll(x* p)
+	internal static unsafe void StringListRemoveAll(x* p)
 	{
 		x.CNode* node = (x.CNode*)(*(int*)((nint)p + 4));
 		if (node != null)
 		{
 			do
 			{
-				// Each key string is destroyed before moving on, because the nodes' memory is
+				// Each string is destroyed before moving on, because the nodes' memory is
 				// freed in bulk through the block chain afterwards.
 				CStringDestructor((ATL.CStringW*)((nint)node + 8));
 				node = (x.CNode*)(*(int*)node);
@@ -678,7 +678,7 @@ internal partial class Module1
 		return About365GetThisMessageMap();
 	}
 
-	internal static unsafe void About365Default(CDlgAbout365* p)
+	internal static unsafe void About365OnCancel(CDlgAbout365* p)
 	{
 		DialogOnCancel((CDialog*)p);
 	}
@@ -1054,12 +1054,12 @@ internal partial class Module1
 		cio(p);
 	}
 
-	internal static unsafe void PointerAllocatorDestructor(std.iq* p)
+	internal static unsafe void DestroyFirstTree(std.iq* p)
 	{
 		TidyFirstTree((std.iu*)p, (std.iy*)p);
 	}
 
-	internal static unsafe void PointerAllocatorInitMaxSize(std.iq* p)
+	internal static unsafe void ConstructFirstTree(std.iq* p)
 	{
 		*(int*)p = (int)BuyFirstTreeHeadNode((std.iy*)p);
 	}

@@ -162,8 +162,8 @@ public unsafe class DialogTests
 	[Fact]
 	public void DialogsEnd()
 	{
-		Equal("2,1,2,1,1", string.Join(",", End(About, &About365Default), End(Registration, &RegistrationOnOK),
-			End(Registration, &RegistrationOnCancel), End(Mapping, &SourceTargetMappingOnOK), End(Filters, &Filters365Default)));
+		Equal("2,1,2,1,1", string.Join(",", End(About, &About365OnCancel), End(Registration, &RegistrationOnOK),
+			End(Registration, &RegistrationOnCancel), End(Mapping, &SourceTargetMappingOnOK), End(Filters, &Filters365OnOK)));
 	}
 
 	// +4028 set, then clear; +4076, +4080, +2712, +2716 after.
@@ -180,7 +180,7 @@ public unsafe class DialogTests
 	{
 		Equal("6,10,7,9 3,5,20,18", Scale<CBCGPReportCtrlEX>(&ReportCtrlExScaleMetrics));
 		Equal("6,10,7,9 3,5,20,18", Scale<CBCGPGridCtrlEX>(&GridCtrlExScaleMetrics));
-		Equal("9,15,7,9 3,5,30,27", Scale<CBCGPReportCtrlEX1>(&AdjustReportCtrlRowHeight));
+		Equal("9,15,7,9 3,5,30,27", Scale<CBCGPReportCtrlEX1>(&ReportCtrlEx1ScaleMetrics));
 		var b = Native.New<CButtonFullColour>();
 		CreateDialogWindow((CWnd*)b);
 		DisableControlWindow((CWnd*)b);

@@ -59,18 +59,18 @@ public unsafe class MemoryTests
 	}
 
 	[Fact]
-	public void StringMapWalksAndFreesNodesUntilItEmpties()
+	public void StringListWalksAndFreesNodesUntilItEmpties()
 	{
 		x* list = Native.New<x>();
 		int[] nodes = Fill(list, Key("a"), Key("b"));
-		__POSITION* pos = Module1.StringMapGetStartPosition(list);
-		Assert.Equal("a", Native.Text(Module1.StringMapGetNextKey(list, &pos)));
-		Assert.Equal("b", Native.Text(Module1.StringMapGetNextKey(list, &pos)));
+		__POSITION* pos = Module1.StringListGetHeadPosition(list);
+		Assert.Equal("a", Native.Text(Module1.StringListGetNext(list, &pos)));
+		Assert.Equal("b", Native.Text(Module1.StringListGetNext(list, &pos)));
 		Assert.True(pos == null);
-		Module1.StringMapFreeNode(list, (x.CNode*)nodes[0]);
-		Assert.Equal(1, Module1.StringMapGetCount(list));
+		Module1.StringListFreeNode(list, (x.CNode*)nodes[0]);
+		Assert.Equal(1, Module1.StringListGetCount(list));
 		Assert.Equal(nodes[0], *(int*)((nint)list + 16));
-		Module1.StringMapFreeNode(list, (x.CNode*)nodes[1]);
+		Module1.StringListFreeNode(list, (x.CNode*)nodes[1]);
 		for (int offset = 4; offset <= 20; offset += 4)
 		{
 			Assert.Equal(0, *(int*)((nint)list + offset));
@@ -116,7 +116,7 @@ public unsafe class MemoryTests
 			}
 			else
 			{
-				Module1.PointerAllocatorInitMaxSize(tree);
+				Module1.ConstructFirstTree(tree);
 			}
 			int head = *(int*)tree;
 			Assert.Equal(new[] { head, head, head, 0x0101 }, new[] { *(int*)head, *(int*)(head + 4), *(int*)(head + 8), *(short*)(head + 12) });
@@ -136,7 +136,7 @@ public unsafe class MemoryTests
 			}
 			else
 			{
-				Module1.PointerAllocatorDestructor(tree);
+				Module1.DestroyFirstTree(tree);
 			}
 			Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { *(int*)tree, *(int*)((nint)tree + 4), *(int*)(root + 16), *(int*)(right + 16) });
 		}

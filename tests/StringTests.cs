@@ -161,7 +161,7 @@ public unsafe class StringTests
 		x* list = Native.New<x>();
 		int first = *(int*)Native.Str(Long(1121)), second = *(int*)Native.Str(Long(1131));
 		MemoryTests.Fill(list, first, second);
-		Module1.StringMapRemoveAll(list);
+		Module1.StringListRemoveAll(list);
 		AssertFreed(first, 1121);
 		AssertFreed(second, 1131);
 		ATL.lx* conversion = Native.New<ATL.lx>();
