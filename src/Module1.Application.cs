@@ -68,8 +68,7 @@ internal partial class Module1
 
     internal static unsafe void FreeFirstTreeNode(std.iy* _Al, std.iv* _Ptr)
     {
-        std.io* value = (std.io*)((nint)_Ptr + 16);
-        CStringDestructor((ATL.CStringW*)value);
+        CStringDestructor((ATL.CStringW*)((nint)_Ptr + 16));
         delete((void*)_Ptr, 24u);
     }
 
@@ -142,17 +141,7 @@ internal partial class Module1
             {
                 do
                 {
-                    int chunk;
-                    if (remaining >= 536870911u)
-                    {
-                        chunk = 536870911;
-                    }
-                    else
-                    {
-                        chunk = (int)remaining;
-                    }
-
-                    uint chunkCount = (uint)chunk;
+                    uint chunkCount = remaining >= 536870911u ? 536870911u : remaining;
                     ArchiveWrite(ar, cursor, chunkCount * 4u);
                     remaining -= chunkCount;
                     cursor = (CBCGPGridItem**)((int)(chunkCount * 4u) + (nint)cursor);
@@ -168,17 +157,7 @@ internal partial class Module1
             {
                 do
                 {
-                    int chunk;
-                    if (remaining >= 536870911u)
-                    {
-                        chunk = 536870911;
-                    }
-                    else
-                    {
-                        chunk = (int)remaining;
-                    }
-
-                    uint chunkCount = (uint)chunk;
+                    uint chunkCount = remaining >= 536870911u ? 536870911u : remaining;
                     uint chunkBytes = chunkCount * 4u;
                     if (ArchiveRead(ar, cursor, chunkBytes) != chunkBytes)
                     {
@@ -220,9 +199,9 @@ internal partial class Module1
         if (*(int*)((nint)p + 8) == 0 && 0 == *(int*)((nint)date + 8))
         {
             double first = *(double*)p;
-            double firstValue = ((first > -5.787037037037037E-06) ? first : (System.Math.Ceiling(first) - (first - System.Math.Ceiling(first))));
+            double firstValue = ((first > -5.787037037037037E-06) ? first : (Math.Ceiling(first) - (first - Math.Ceiling(first))));
             double second = *(double*)date;
-            return firstValue < ((second > -5.787037037037037E-06) ? second : (System.Math.Ceiling(second) - (second - System.Math.Ceiling(second))));
+            return firstValue < ((second > -5.787037037037037E-06) ? second : (Math.Ceiling(second) - (second - Math.Ceiling(second))));
         }
 
         return false;
@@ -231,9 +210,9 @@ internal partial class Module1
     internal static unsafe ATL.COleDateTimeSpan* SubtractDates(ATL.COleDateTime* p, ATL.COleDateTimeSpan* s, ATL.COleDateTime* date)
     {
         double first = *(double*)p;
-        double firstValue = ((first > -5.787037037037037E-06) ? first : (System.Math.Ceiling(first) - (first - System.Math.Ceiling(first))));
+        double firstValue = ((first > -5.787037037037037E-06) ? first : (Math.Ceiling(first) - (first - Math.Ceiling(first))));
         double second = *(double*)date;
-        double span = firstValue - ((second > -5.787037037037037E-06) ? second : (System.Math.Ceiling(second) - (second - System.Math.Ceiling(second))));
+        double span = firstValue - ((second > -5.787037037037037E-06) ? second : (Math.Ceiling(second) - (second - Math.Ceiling(second))));
         *(double*)s = span;
         *(int*)((nint)s + 8) = 0;
         if (span < -3615897 || span > 3615897.0)
@@ -321,13 +300,13 @@ internal partial class Module1
                 {
                     int left = cx - 325;
                     int top = cy - 30;
-                    WndMoveWindow((CWnd*)((nint)p + 7880), left, top, left + 200 - left, cy - 10 - top, 1);
+                    WndMoveWindow(control, left, top, left + 200 - left, cy - 10 - top, 1);
                 }
                 else
                 {
                     int left = cx - 325;
                     int top = cy - 35;
-                    WndMoveWindow((CWnd*)((nint)p + 7880), left, top, cx - 125 - left, cy - 15 - top, 1);
+                    WndMoveWindow(control, left, top, cx - 125 - left, cy - 15 - top, 1);
                 }
             }
         }
@@ -400,7 +379,7 @@ internal partial class Module1
         if (message - 256 <= 9)
         {
             CWnd* owner = (CWnd*)((nint)p - 128);
-            if ((SendMessageW((owner != null) ? ((uint)(*(int*)((nint)owner + 32))) : 0u, 4151u, 0u, 0) & 65536) != 0)
+            if ((SendMessageW(owner != null ? *(int*)((nint)owner + 32) : 0, 4151u, 0u, 0) & 65536) != 0)
             {
                 return 1;
             }
@@ -429,42 +408,42 @@ internal partial class Module1
 
     internal static unsafe void SaveAsOnOK(CDlgSaveAs* p)
     {
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 1;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1042) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1042) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 2;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1059) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1059) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 3;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1060) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1060) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 4;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1061) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1061) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 5;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1062) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1062) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 6;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1063) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1063) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 7;
         }
 
-        if (SendMessageW(((uint)(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1064) + 32))), 240u, 0u, 0) != 0)
+        if (SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1064) + 32), 240u, 0u, 0) != 0)
         {
             *(int*)((nint)p + 4584) = 8;
         }
@@ -696,8 +675,7 @@ internal partial class Module1
 
     internal static unsafe void FreeSecondTreeNode(std.ku* _Al, std.kr* _Ptr)
     {
-        std.kn* value = (std.kn*)((nint)_Ptr + 16);
-        CStringDestructor((ATL.CStringW*)value);
+        CStringDestructor((ATL.CStringW*)((nint)_Ptr + 16));
         delete((void*)_Ptr, 24u);
     }
 
@@ -846,17 +824,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreStringsDifferent(char* psz1, ATL.CStringW* str2)
     {
-        int different;
-        if (CStringCompare(str2, psz1) == 0)
-        {
-            different = 0;
-        }
-        else
-        {
-            different = 1;
-        }
-
-        return (byte)different != 0;
+        return CStringCompare(str2, psz1) != 0;
     }
 
     internal static unsafe void DestroyStreamState(std.ls* p)
@@ -984,14 +952,14 @@ internal partial class Module1
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesRead, bRead: true, strListMessagesReadEWS, strListMessagesUnreadEWS);
             StringListRemoveAll(strListProcessed);
-            *(long*)ullTotalSize_strListMessagesRead = 0L;
+            *ullTotalSize_strListMessagesRead = 0uL;
         }
 
         if (strListMessagesUnread.Count > 20)
         {
             AddBunchRecords(pCCommonAsposeManager, strFolderUrl, strListMessagesUnread, bRead: false, strListMessagesReadEWS, strListMessagesUnreadEWS);
             StringListRemoveAll(strListProcessed);
-            *(long*)ullTotalSize_strListMessagesUnread = 0L;
+            *ullTotalSize_strListMessagesUnread = 0uL;
         }
     }
 
@@ -1000,12 +968,12 @@ internal partial class Module1
         if (bRead)
         {
             strListMessagesRead.Add(mail);
-            *(long*)ullTotalSize_strListMessagesRead = *(long*)ullTotalSize_strListMessagesRead + *(long*)ullFileSize;
+            *ullTotalSize_strListMessagesRead += *ullFileSize;
         }
         else
         {
             strListMessagesUnread.Add(mail);
-            *(long*)ullTotalSize_strListMessagesUnread = *(long*)ullTotalSize_strListMessagesUnread + *(long*)ullFileSize;
+            *ullTotalSize_strListMessagesUnread += *ullFileSize;
         }
     }
 
@@ -1066,8 +1034,7 @@ internal partial class Module1
         char* buffer = (char*)*(int*)p;
         if ((nint)buffer != (nint)p + 4)
         {
-            void* memory = buffer;
-            free(memory);
+            free(buffer);
         }
     }
 }

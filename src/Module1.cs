@@ -410,7 +410,7 @@ internal partial class Module1
 		CStringDestructor((ATL.CStringW*)((nint)A_0 + 8));
 		*(int*)A_0 = *(int*)((nint)p + 16);
 		*(int*)((nint)p + 16) = (int)A_0;
-		*(int*)((nint)p + 12) = *(int*)((nint)p + 12) + -1;
+		*(int*)((nint)p + 12) = *(int*)((nint)p + 12) - 1;
 		// When the last node goes, RemoveAll releases the block chain at +20 instead of keeping
 		// free nodes around.
 		if (*(int*)((nint)p + 12) == 0)
@@ -424,8 +424,7 @@ internal partial class Module1
 	{
 		// The native field holds a GCHandle as an int, and Target gives back the managed manager
 		// object it keeps alive.
-		IntPtr handle = new IntPtr(*(int*)p);
-		GCHandle gcHandle = (GCHandle)handle;
+		GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)p);
 		return (CCommonAsposeManager)gcHandle.Target;
 	}
 
@@ -433,8 +432,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static unsafe void FreeAsposeManagerHandle(gcroot_CCommonAsposeManager* p)
 	{
-		IntPtr handle = new IntPtr(*(int*)p);
-		GCHandle gcHandle = (GCHandle)handle;
+		GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)p);
 		// The stored value is zeroed after Free so the released handle is not turned back into a
 		// GCHandle.
 		gcHandle.Free();
@@ -444,8 +442,7 @@ internal partial class Module1
 	[SecuritySafeCritical]
 	internal static unsafe CCommonAsposeManager GetAsposeManagerFromHandle(gcroot_CCommonAsposeManager* p)
 	{
-		IntPtr handle = new IntPtr(*(int*)p);
-		GCHandle gcHandle = (GCHandle)handle;
+		GCHandle gcHandle = (GCHandle)new IntPtr(*(int*)p);
 		return (CCommonAsposeManager)gcHandle.Target;
 	}
 
@@ -815,7 +812,7 @@ internal partial class Module1
 		}
 		// This returns 1 for equal strings and 0 otherwise; it is an equality test, not an
 		// ordering.
-		return (byte)(CStringCompare(pElement1, CStringGetString((ATL.CSimpleStringT*)pElement2)) == 0 ? 1 : 0);
+		return CStringCompare(pElement1, CStringGetString((ATL.CSimpleStringT*)pElement2)) == 0 ? 1 : 0;
 	}
 
 	internal static unsafe CRuntimeClass* GetMfaOrLegacyAuthRuntimeClass()
@@ -842,10 +839,9 @@ internal partial class Module1
 
 	internal static unsafe void MfaOrLegacyAuthOnOK(CDlgMfaOrLagasyAuth* p)
 	{
-		// The state of 1041 is read into +4584 before BCGPDialogOnOK runs, so it is captured while the
-		// controls still exist.
-		byte isChecked = (byte)(SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32), 240u, 0u, 0) != 0 ? 1 : 0);
-		*(byte*)((nint)p + 4584) = isChecked;
+		// The state of 1041 is read into +4584 before BCGPDialogOnOK runs, so it is captured while
+		// the controls still exist.
+		*(byte*)((nint)p + 4584) = (byte)(SendMessageW(*(int*)((nint)WndGetDlgItem((CWnd*)p, 1041) + 32), 240u, 0u, 0) != 0 ? 1 : 0);
 		BCGPDialogOnOK((CBCGPDialog*)p);
 	}
 

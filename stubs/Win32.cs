@@ -78,11 +78,6 @@ internal partial class Module1
         return 1;
     }
 
-    internal static int SendMessageW(uint hWnd, uint Msg, uint wParam, int lParam)
-    {
-        return SendMessageW((int)hWnd, Msg, wParam, lParam);
-    }
-
     internal static int SendMessageW(int hWnd, uint Msg, uint wParam, int lParam)
     {
         Window w = Window.Get(hWnd);
