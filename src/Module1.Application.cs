@@ -796,7 +796,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe void delete(void* A_0, void* A_1, c.__clr_placement_new_t A_2)
+    internal static unsafe void delete(void* p, void* place, c.__clr_placement_new_t tag)
     {
     }
 

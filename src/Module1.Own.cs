@@ -1,7 +1,7 @@
-// The program's own parts that the first commit uses and does not hold: its native types,
-// sized to cover every offset the files touch (a dialog's controls are bound at the offsets
-// its DoDataExchange names, each control's window handle 32 bytes in), the message-map
-// records, the tree destructors, the progress dialog's handle and the mail batch upload.
+// The program's own parts that the rest of Module1 uses: its native types, sized to cover
+// every offset the files touch (a dialog's controls are bound at the offsets its
+// DoDataExchange names, each control's window handle 32 bytes in), the message-map records,
+// the tree tidies, the progress dialog's handle and the mail batch upload.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -182,7 +182,7 @@ internal partial class Module1
         return (AFX_MSGMAP*)Record(ref messageMaps[16], (uint)sizeof(AFX_MSGMAP));
     }
 
-    // The first tree's destructor: erases it from the root, then frees the head node.
+    // std::_Tree::_Tidy for the first tree: erases it from the root, then frees the head node.
     internal static unsafe void TidyFirstTree(std.iu* p, std.iy* _Al)
     {
         std.iv* head = (std.iv*)*(int*)p;
@@ -192,7 +192,7 @@ internal partial class Module1
         *(int*)((nint)p + 4) = 0;
     }
 
-    // The second tree's destructor.
+    // The same for the second tree.
     internal static unsafe void TidySecondTree(std.ks* p, std.ku* _Al)
     {
         std.kr* head = (std.kr*)*(int*)p;

@@ -403,13 +403,13 @@ internal partial class Module1
 		return *(int*)((nint)p + 12);
 	}
 
-	internal static unsafe void StringListFreeNode(x* p, x.CNode* A_0)
+	internal static unsafe void StringListFreeNode(x* p, x.CNode* pNode)
 	{
 		// The node's string is destroyed, then the node is pushed onto the free list at +16
 		// and the count at +12 drops by one.
-		CStringDestructor((ATL.CStringW*)((nint)A_0 + 8));
-		*(int*)A_0 = *(int*)((nint)p + 16);
-		*(int*)((nint)p + 16) = (int)A_0;
+		CStringDestructor((ATL.CStringW*)((nint)pNode + 8));
+		*(int*)pNode = *(int*)((nint)p + 16);
+		*(int*)((nint)p + 16) = (int)pNode;
 		*(int*)((nint)p + 12) = *(int*)((nint)p + 12) - 1;
 		// When the last node goes, RemoveAll releases the block chain at +20 instead of keeping
 		// free nodes around.
