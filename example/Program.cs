@@ -108,7 +108,7 @@ internal static unsafe class Program
         string url = "Inbox";
         List<MailMessage> read = new List<MailMessage>(), unread = new List<MailMessage>();
         List<Item> readItems = new List<Item>(), unreadItems = new List<Item>();
-        x* processed = (x*)Module1.@new((uint)sizeof(x));
+        CList_CString* processed = (CList_CString*)Module1.@new((uint)sizeof(CList_CString));
         ulong totalRead = 0, totalUnread = 0, size = 1000;
         for (int i = 1; i <= 21; i++)
         {

@@ -5,16 +5,16 @@ using Microsoft.Exchange.WebServices.Data;
 
 internal partial class Module1
 {
-    internal static unsafe __POSITION* FindRowPosition(fl* p, CBCGPGridRow* searchValue, __POSITION* startAfter)
+    internal static unsafe __POSITION* FindRowPosition(CList_CBCGPGridRow* p, CBCGPGridRow* searchValue, __POSITION* startAfter)
     {
-        fl.CNode* node;
+        CList_CBCGPGridRow.CNode* node;
         if (startAfter == null)
         {
-            node = (fl.CNode*)*(int*)((nint)p + 4);
+            node = (CList_CBCGPGridRow.CNode*)*(int*)((nint)p + 4);
         }
         else
         {
-            node = (fl.CNode*)*(int*)startAfter;
+            node = (CList_CBCGPGridRow.CNode*)*(int*)startAfter;
         }
         if (node != null)
         {
@@ -32,7 +32,7 @@ internal partial class Module1
                     return (__POSITION*)node;
                 }
 
-                node = (fl.CNode*)*(int*)node;
+                node = (CList_CBCGPGridRow.CNode*)*(int*)node;
             }
             while (node != null);
         }
@@ -504,9 +504,9 @@ internal partial class Module1
 
     internal static unsafe void DestroyAppLists(CKernelForPstPasswordApp* p)
     {
-        StringListRemoveAll((x*)((nint)p + 1040));
+        StringListRemoveAll((CList_CString*)((nint)p + 1040));
         IntStringMapRemoveAll((y*)((nint)p + 1068));
-        StringListRemoveAll((x*)((nint)p + 1096));
+        StringListRemoveAll((CList_CString*)((nint)p + 1096));
         IntStringMapRemoveAll((y*)((nint)p + 1124));
     }
 
@@ -946,7 +946,7 @@ internal partial class Module1
         BasicIosDestructor((std.me*)value);
     }
 
-    internal static unsafe void AddBunchRecodrsIfItemCountLimitReached(List<Aspose.Email.MailMessage> strListMessagesRead, CCommonAsposeManager pCCommonAsposeManager, string strFolderUrl, List<Item> strListMessagesReadEWS, List<Item> strListMessagesUnreadEWS, x* strListProcessed, ulong* ullTotalSize_strListMessagesRead, List<Aspose.Email.MailMessage> strListMessagesUnread, ulong* ullTotalSize_strListMessagesUnread)
+    internal static unsafe void AddBunchRecodrsIfItemCountLimitReached(List<Aspose.Email.MailMessage> strListMessagesRead, CCommonAsposeManager pCCommonAsposeManager, string strFolderUrl, List<Item> strListMessagesReadEWS, List<Item> strListMessagesUnreadEWS, CList_CString* strListProcessed, ulong* ullTotalSize_strListMessagesRead, List<Aspose.Email.MailMessage> strListMessagesUnread, ulong* ullTotalSize_strListMessagesUnread)
     {
         if (strListMessagesRead.Count > 20)
         {

@@ -398,12 +398,12 @@ internal partial class Module1
 		FreeMappingPairBuffer((std.gm*)p);
 	}
 
-	internal static unsafe int StringListGetCount(x* p)
+	internal static unsafe int StringListGetCount(CList_CString* p)
 	{
 		return *(int*)((nint)p + 12);
 	}
 
-	internal static unsafe void StringListFreeNode(x* p, x.CNode* pNode)
+	internal static unsafe void StringListFreeNode(CList_CString* p, CList_CString.CNode* pNode)
 	{
 		// The node's string is destroyed, then the node is pushed onto the free list at +16
 		// and the count at +12 drops by one.
@@ -516,14 +516,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void GridRowListRemoveAll(fl* p)
+	internal static unsafe void GridRowListRemoveAll(CList_CBCGPGridRow* p)
 	{
-		fl.CNode* node = (fl.CNode*)(*(int*)((nint)p + 4));
+		CList_CBCGPGridRow.CNode* node = (CList_CBCGPGridRow.CNode*)(*(int*)((nint)p + 4));
 		if (node != null)
 		{
 			do
 			{
-				node = (fl.CNode*)(*(int*)node);
+				node = (CList_CBCGPGridRow.CNode*)(*(int*)node);
 			}
 			while (node != null);
 		}
@@ -590,16 +590,16 @@ internal partial class Module1
 		return CStringCompare(str1, CStringGetString((ATL.CSimpleStringT*)str2)) == 0;
 	}
 
-	internal static unsafe ATL.CStringW* StringListGetNext(x* p, __POSITION** rPosition)
+	internal static unsafe ATL.CStringW* StringListGetNext(CList_CString* p, __POSITION** rPosition)
 	{
 		// The position advances to the next node, and the string is returned from 8 bytes into the
 		// current node.
-		x.CNode* node = (x.CNode*)(*(int*)rPosition);
+		CList_CString.CNode* node = (CList_CString.CNode*)(*(int*)rPosition);
 		*(int*)rPosition = *(int*)node;
 		return (ATL.CStringW*)((nint)node + 8);
 	}
 
-	internal static unsafe __POSITION* StringListGetHeadPosition(x* p)
+	internal static unsafe __POSITION* StringListGetHeadPosition(CList_CString* p)
 	{
 		return (__POSITION*)(*(int*)((nint)p + 4));
 	}
@@ -623,9 +623,9 @@ internal partial class Module1
 		*(int*)((nint)p + 20) = 0;
 	}
 
-	internal static unsafe void StringListRemoveAll(x* p)
+	internal static unsafe void StringListRemoveAll(CList_CString* p)
 	{
-		x.CNode* node = (x.CNode*)(*(int*)((nint)p + 4));
+		CList_CString.CNode* node = (CList_CString.CNode*)(*(int*)((nint)p + 4));
 		if (node != null)
 		{
 			do
@@ -633,7 +633,7 @@ internal partial class Module1
 				// Each string is destroyed before moving on, because the nodes' memory is
 				// freed in bulk through the block chain afterwards.
 				CStringDestructor((ATL.CStringW*)((nint)node + 8));
-				node = (x.CNode*)(*(int*)node);
+				node = (CList_CString.CNode*)(*(int*)node);
 			}
 			while (node != null);
 		}

@@ -63,9 +63,9 @@ internal struct HKEY__ { }
 
 // The CList instantiations: m_pNodeHead +4, m_pNodeTail +8, m_nCount +12, m_pNodeFree +16,
 // m_pBlocks +20, m_nBlockSize +24; a node holds pNext +0, pPrev +4, data +8.
-[StructLayout(LayoutKind.Sequential, Size = 28)] internal struct x { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
+[StructLayout(LayoutKind.Sequential, Size = 28)] internal struct CList_CString { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
 [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct y { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
-[StructLayout(LayoutKind.Sequential, Size = 28)] internal struct fl { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
+[StructLayout(LayoutKind.Sequential, Size = 28)] internal struct CList_CBCGPGridRow { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
 [StructLayout(LayoutKind.Sequential, Size = 28)] internal struct iw { [StructLayout(LayoutKind.Sequential, Size = 12)] internal struct CNode { } }
 
 internal class CException : Exception { internal CException(string message) : base(message) { } }

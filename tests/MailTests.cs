@@ -32,7 +32,7 @@ public unsafe class MailTests
 			var short20 = full.GetRange(0, 20);
 			var readEws = new List<Item>();
 			var unreadEws = new List<Item>();
-			x* processed = Native.New<x>();
+			CList_CString* processed = Native.New<CList_CString>();
 			*(int*)((nint)processed + 12) = 21;
 			ulong fullSize = 2100, shortSize = 2000;
 			if (readSide)

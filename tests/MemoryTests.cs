@@ -61,16 +61,16 @@ public unsafe class MemoryTests
 	[Fact]
 	public void StringListWalksAndFreesNodesUntilItEmpties()
 	{
-		x* list = Native.New<x>();
+		CList_CString* list = Native.New<CList_CString>();
 		int[] nodes = Fill(list, Key("a"), Key("b"));
 		__POSITION* pos = Module1.StringListGetHeadPosition(list);
 		Assert.Equal("a", Native.Text(Module1.StringListGetNext(list, &pos)));
 		Assert.Equal("b", Native.Text(Module1.StringListGetNext(list, &pos)));
 		Assert.True(pos == null);
-		Module1.StringListFreeNode(list, (x.CNode*)nodes[0]);
+		Module1.StringListFreeNode(list, (CList_CString.CNode*)nodes[0]);
 		Assert.Equal(1, Module1.StringListGetCount(list));
 		Assert.Equal(nodes[0], *(int*)((nint)list + 16));
-		Module1.StringListFreeNode(list, (x.CNode*)nodes[1]);
+		Module1.StringListFreeNode(list, (CList_CString.CNode*)nodes[1]);
 		for (int offset = 4; offset <= 20; offset += 4)
 		{
 			Assert.Equal(0, *(int*)((nint)list + offset));
@@ -80,7 +80,7 @@ public unsafe class MemoryTests
 	[Fact]
 	public void FindRowPositionSearchesFromTheHeadOrAfterAPosition()
 	{
-		fl* list = Native.New<fl>();
+		CList_CBCGPGridRow* list = Native.New<CList_CBCGPGridRow>();
 		int[] nodes = Fill(list, 100, 200, 100);
 		Assert.Equal(nodes[1], (int)Module1.FindRowPosition(list, (CBCGPGridRow*)200, null));
 		Assert.Equal(nodes[0], (int)Module1.FindRowPosition(list, (CBCGPGridRow*)100, null));

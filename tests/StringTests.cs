@@ -158,7 +158,7 @@ public unsafe class StringTests
 			destroy((IntPtr)owner);
 			AssertFreed(buffer, chars);
 		}
-		x* list = Native.New<x>();
+		CList_CString* list = Native.New<CList_CString>();
 		int first = *(int*)Native.Str(Long(1121)), second = *(int*)Native.Str(Long(1131));
 		MemoryTests.Fill(list, first, second);
 		Module1.StringListRemoveAll(list);
