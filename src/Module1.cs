@@ -114,7 +114,7 @@ internal partial class Module1
 		}
 		else if (size != 0u)
 		{
-			result = (void*)@new(size);
+			result = @new(size);
 		}
 		else
 		{
@@ -352,14 +352,14 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool KeyNotLessThanNode(std.gd* p, std.ge* _Bound, ATL.CStringW* _Keyval)
+	internal static unsafe bool IsMappingTreeKeyNotLess(std.gd* p, std.ge* _Bound, ATL.CStringW* _Keyval)
 	{
 		// A node whose byte at +13 is set never qualifies; other nodes qualify when the key
 		// compares greater than or equal to the node's key at +16.
 		return *(sbyte*)((nint)_Bound + 13) == 0 && CStringCompare(_Keyval, CStringGetString((ATL.CSimpleStringT*)((nint)_Bound + 16))) >= 0;
 	}
 
-	internal static unsafe std.ge* AllocateMappingPairs(std.gl* p, uint _Count)
+	internal static unsafe std.ge* AllocateMappingTreeNodes(std.gl* p, uint _Count)
 	{
 		// 178956970 is floor(0xFFFFFFFF / 24), the largest count of 24-byte elements whose size
 		// still fits in a uint.
@@ -375,7 +375,7 @@ internal partial class Module1
 		}
 		else if (size != 0u)
 		{
-			result = (void*)@new(size);
+			result = @new(size);
 		}
 		else
 		{
@@ -384,7 +384,7 @@ internal partial class Module1
 		return (std.ge*)result;
 	}
 
-	internal static unsafe void FreeMappingPairBuffer(std.gm* p)
+	internal static unsafe void DeallocateMappingTreeStorage(std.gm* p)
 	{
 		uint buffer = (uint)(*(int*)((nint)p + 4));
 		if (buffer != 0u)
@@ -393,9 +393,9 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void MappingAllocatorDestructor(std.gn* p)
+	internal static unsafe void DestroyMappingTreeStorage(std.gn* p)
 	{
-		FreeMappingPairBuffer((std.gm*)p);
+		DeallocateMappingTreeStorage((std.gm*)p);
 	}
 
 	internal static unsafe int StringListGetCount(CList_CString* p)
@@ -1009,7 +1009,7 @@ internal partial class Module1
 		BCGPGridItemDestructor((CBCGPGridItem*)p);
 	}
 
-	internal static unsafe void MemberMappingAllocatorDestructor(std.z* p)
+	internal static unsafe void DestroyMemberMappingTree(std.z* p)
 	{
 		TidyFirstTree((std.iu*)p, (std.iy*)p);
 	}

@@ -26,7 +26,7 @@ public unsafe class MemoryTests
 	[Fact]
 	public void NodeAllocatorsRefuseCountsPastTheLimit()
 	{
-		Assert.Throws<std.length_error>(() => { Module1.AllocateMappingPairs(null, 178956971u); });
+		Assert.Throws<std.length_error>(() => { Module1.AllocateMappingTreeNodes(null, 178956971u); });
 		Assert.Throws<std.length_error>(() => { Module1.AllocateFirstTreeNodes(null, 178956971u); });
 		Assert.Throws<std.length_error>(() => { Module1.AllocateSecondTreeNodes(null, 178956971u); });
 	}

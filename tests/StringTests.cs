@@ -29,7 +29,7 @@ public unsafe class StringTests
 		{
 			node[13] = (byte)nil;
 			ATL.CStringW* keyval = Native.Str(key);
-			Assert.Equal(expected, Module1.KeyNotLessThanNode(null, (std.ge*)node, keyval));
+			Assert.Equal(expected, Module1.IsMappingTreeKeyNotLess(null, (std.ge*)node, keyval));
 			Assert.Equal(expected, Module1.IsFirstTreeKeyNotLess(null, (std.iv*)node, keyval));
 			Assert.Equal(expected, Module1.IsSecondTreeKeyNotLess(null, (std.kr*)node, keyval));
 		}
