@@ -300,7 +300,7 @@ internal partial class Module1
                 {
                     int left = cx - 325;
                     int top = cy - 30;
-                    WndMoveWindow(control, left, top, left + 200 - left, cy - 10 - top, 1);
+                    WndMoveWindow(control, left, top, 200, cy - 10 - top, 1);
                 }
                 else
                 {
@@ -774,16 +774,16 @@ internal partial class Module1
         if (RegCreateKeyExW(hKey, szKey, 0u, null, 0u, 983103u, null, (HKEY__**)p, null) == 0)
         {
             char* end = lpData;
-            if (*((short*)lpData) != 0)
+            if (*lpData != '\0')
             {
                 do
                 {
                     end = (char*)((nint)end + 2);
                 }
-                while (*((short*)end) != 0);
+                while (*end != '\0');
             }
 
-            if (RegSetValueExW(*(int*)p, lpValueName, 0u, 1u, (byte*)lpData, (uint)((int)((nint)end - (nint)lpData) >> 1 << 1)) == 0)
+            if (RegSetValueExW(*(int*)p, lpValueName, 0u, 1u, (byte*)lpData, (uint)((end - lpData) * 2)) == 0)
             {
                 RegCloseKey(*(int*)p);
                 return 1;
