@@ -97,7 +97,7 @@ internal partial class Module1
 		return null;
 	}
 
-	internal static unsafe char* AllocateWideChars(std.ei* p, uint _Count)
+	internal static unsafe char* AllocateWideChars(std.allocator_wchar_t* p, uint _Count)
 	{
 		// Counts above 0x7FFFFFFF are refused because _Count * 2 would overflow.
 		if (_Count > 2147483647u)

@@ -15,7 +15,7 @@ namespace std
     [StructLayout(LayoutKind.Sequential, Size = 40)] internal struct ios_base { }
     // std::wstring: 16-byte buffer or pointer at +0, length +16, capacity +20.
     [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct wstring { }
-    internal struct ei { }
+    internal struct allocator_wchar_t { }
     internal struct ej { internal struct _Bxty { } }
     internal struct ek { }
     internal struct gd { }
